@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class PistolAnimationEvent : MonoBehaviour
+{
+	private PlayerShootSetup playerShootSetupScript;
+	void Start()
+	{
+		playerShootSetupScript = transform.root.GetComponent<PlayerShootSetup>(); 
+	}
+	
+	void RefillPistol()
+	{
+		playerShootSetupScript.FillPistol();
+	}
+}
