@@ -29,7 +29,7 @@ public class CacheManager : MonoBehaviour
     {
         if (m_instance == null)
         {
-            m_instance = new GameObject("CacheManager").AddComponent<CacheManager>();
+            m_instance = this;
         }
     }
 
