@@ -1,7 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using VaryingRifles;
-using WeaponSystem;
 
 public class BoomSoundDestroyer : Photon.MonoBehaviour
 {

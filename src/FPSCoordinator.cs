@@ -260,7 +260,7 @@ public class FPSCoordinator : MonoBehaviour
     {
         if (PhotonNetwork.isMasterClient)
         {
-            if (RoomManager.state == NetRoomState.InReadyRoom && RoomIsReadyForLaunch())
+            if (RoomManager.state == NetRoomState.GameStartCountdown && RoomIsReadyForLaunch())
             {
                 RoomManager.state = NetRoomState.InMatch;
 

@@ -36,6 +36,7 @@ namespace UnityEngine
 
         public Renderer renderer { get { return m_gameObject.renderer; } }
         public Collider collider { get { return m_gameObject.collider; } }
+        public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
         public AudioSource audio { get { return m_gameObject.audio; } }
         public Camera camera { get { return m_gameObject.camera; } }
         public GUIText guiText { get { return m_gameObject.guiText; } }

@@ -180,6 +180,12 @@ namespace UnityEngine
         }
     }
 
+    public sealed class Rigidbody : Component
+    {
+        public bool freezeRotation;
+        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+    }
+
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
     public sealed class CharacterController : Collider

@@ -180,6 +180,7 @@ namespace UnityEngine
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
+        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public GUIText guiText { get { return GetComponent<GUIText>(); } }

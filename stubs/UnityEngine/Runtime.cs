@@ -221,6 +221,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
+    /// <summary>Marks a method that may be called remotely (Unity's attribute, used by Photon).</summary>
+    [AttributeUsage(AttributeTargets.Method)] public sealed class RPC : Attribute { }
     // Flash-export markers; they do nothing outside Unity's Flash build.
     public sealed class NotConverted : Attribute { }
     public sealed class NotRenamed : Attribute { }

@@ -18,5 +18,15 @@ public abstract class Scene
     protected static void Set(object target, string field, object value) { target.GetType().GetField(field, Any).SetValue(target, value); }
     protected static object Call(object target, string method, params object[] args) { return target.GetType().GetMethod(method, Any).Invoke(target, args); }
 
+    /// <summary>Connects to the Photon stand-in and creates a room, as the menu does.</summary>
+    protected static Room JoinNewRoom(ExitGames.Client.Photon.Hashtable properties = null, params string[] lobbyProperties)
+    {
+        PhotonNetwork.ConnectUsingSettings("1");
+        EngineHost.Frame();
+        PhotonNetwork.CreateRoom("Room", true, true, 8, properties, lobbyProperties);
+        EngineHost.Frame();
+        return PhotonNetwork.room;
+    }
+
     protected static T Make<T>(string name = "Object") where T : Component { return new GameObject(name).AddComponent<T>(); }
 }
