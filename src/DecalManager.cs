@@ -34,6 +34,8 @@ public class DecalManager : MonoBehaviour
 		splat = new Particle();
 		splat.position = position;
 		splat.rotation = (float)Random.Range(0,360);
+		m_splats.Add(splat);
+		m_particleEmitter.Emit(splat.position, Vector3.zero, m_particleEmitter.minSize, m_particleEmitter.maxEnergy, Color.white, splat.rotation, 0f);
 	}
 
 	public void Initialize(){

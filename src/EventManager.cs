@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class EventManager
 {
 
-    public static Dictionary<string, EventTracker> m_events;
+    public static Dictionary<string, EventTracker> m_events = new Dictionary<string, EventTracker>();
 
     public static void RegisterTracker(EventTracker tracker)
     {

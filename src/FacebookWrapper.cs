@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using LitJson;
+using UniShare;
 
 public class FacebookWrapper : MonoBehaviour 
 {
@@ -110,6 +111,7 @@ public class FacebookWrapper : MonoBehaviour
 	public void GetIDAfterCheckingLoginStatus(string userid) {
 		Debug.Log("GOT THE FB USER ID : "+userid);
 		userID = userid;
+		StartCoroutine(GetFriends());
 	}
 
 	public void OnLoginFailed(string response)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GA;
 
 public class GameAnalyticsSetup : MonoBehaviour {
 	
@@ -63,7 +62,7 @@ public class GameAnalyticsSetup : MonoBehaviour {
 		Debug.Log("In Production Mode!! Changing API Key");
 
 		// Runs even if reading failed, passing whatever keys were set.
-		SettingsGA.SetKeys(gameKey, secretKey);
+		GA.SettingsGA.SetKeys(gameKey, secretKey);
 	}
 	
 	internal void SetMachine_Event () {

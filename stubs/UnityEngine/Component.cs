@@ -40,9 +40,13 @@ namespace UnityEngine
         public AudioSource audio { get { return m_gameObject.audio; } }
         public Camera camera { get { return m_gameObject.camera; } }
         public GUIText guiText { get { return m_gameObject.guiText; } }
+        public Animation animation { get { return m_gameObject.animation; } }
+        public ParticleEmitter particleEmitter { get { return m_gameObject.particleEmitter; } }
 
         // Engine components' own reaction to Awake (for example an AudioSource that plays on awake).
         internal virtual void EngineAwake() { }
+        // Engine components' own work each frame (animation time, particles, navigation).
+        internal virtual void EngineUpdate(float deltaTime) { }
     }
 
     public class Behaviour : Component

@@ -127,6 +127,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             Component c = (Component)Activator.CreateInstance(type, true);
+            EngineHost.InitSerializedFields(c, 0);
             Attach(c);
             return c;
         }
@@ -184,6 +185,8 @@ namespace UnityEngine
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public GUIText guiText { get { return GetComponent<GUIText>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+        public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
         public static GameObject Find(string name)
         {

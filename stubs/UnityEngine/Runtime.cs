@@ -112,6 +112,18 @@ namespace UnityEngine
             if (down) s_held.Add(buttonName); else s_held.Remove(buttonName);
         }
 
+        /// <summary>Host side: a key held down or released.</summary>
+        public static void SetKey(KeyCode key, bool down) { SetButton("key:" + key, down); }
+        /// <summary>Host side: a mouse button (0 left, 1 right, 2 middle) held down or released.</summary>
+        public static void SetMouseButton(int button, bool down) { SetButton("mouse:" + button, down); }
+
+        public static bool GetKey(KeyCode key) { return GetButton("key:" + key); }
+        public static bool GetKeyDown(KeyCode key) { return GetButtonDown("key:" + key); }
+        public static bool GetKeyUp(KeyCode key) { return GetButtonUp("key:" + key); }
+        public static bool GetMouseButton(int button) { return GetButton("mouse:" + button); }
+        public static bool GetMouseButtonDown(int button) { return GetButtonDown("mouse:" + button); }
+        public static bool GetMouseButtonUp(int button) { return GetButtonUp("mouse:" + button); }
+
         public static float GetAxis(string axisName) { float v; return s_axes.TryGetValue(axisName, out v) ? v : 0f; }
         public static float GetAxisRaw(string axisName) { return Math.Sign(GetAxis(axisName)); }
         public static bool GetButton(string buttonName) { return s_held.Contains(buttonName); }
@@ -138,6 +150,7 @@ namespace UnityEngine
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception exception) { Write("Error: ", exception); }
+        public static void DrawLine(Vector3 start, Vector3 end) { }
         static void Write(string level, object message)
         {
             string line = level + (message == null ? "Null" : message.ToString());
@@ -207,6 +220,7 @@ namespace UnityEngine
     }
 
     // ---------------------------------------------------------------- enums and attributes
+    public enum KeyCode { None, Tab, Escape, Space, Alpha1, Alpha2, Alpha3, Alpha4, F, R, T, LeftShift, LeftControl, LeftAlt }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum Space { World, Self }
     public enum FilterMode { Point, Bilinear, Trilinear }

@@ -13,9 +13,16 @@ namespace WebServices
         public string name, password, email;
     }
 
+    public class FacebookUser
+    {
+        public string id, name, token;
+        public List<FacebookUser> friends = new List<FacebookUser>();
+    }
+
     public class GameServer
     {
         public readonly List<Account> Accounts = new List<Account>();
+        public readonly List<FacebookUser> FacebookUsers = new List<FacebookUser>();
         /// <summary>Every request received, for the host to read.</summary>
         public readonly List<WebRequest> Requests = new List<WebRequest>();
 
@@ -36,9 +43,18 @@ namespace WebServices
 
         public Account FindAccount(string name) { return Accounts.Find(a => a.name == name); }
 
+        public FacebookUser AddFacebookUser(string id, string name, string token)
+        {
+            var user = new FacebookUser { id = id, name = name, token = token };
+            FacebookUsers.Add(user);
+            return user;
+        }
+
         public WebReply Handle(WebRequest request)
         {
             Requests.Add(request);
+            if (request.host == "graph.facebook.com") return Graph(request);
+            if (request.host.EndsWith(".fbcdn.example")) return new WebReply { bytes = new byte[64], texture = new Texture2D(50, 50) };
             string path = request.path;
             string file = path.Substring(path.LastIndexOf('/') + 1);
             switch (file)
@@ -70,6 +86,23 @@ namespace WebServices
         }
 
         public string LatestVersion = "1.0";
+
+        // The Facebook Graph: /me and /<id>/friends for the user whose access token is sent.
+        WebReply Graph(WebRequest request)
+        {
+            FacebookUser user = FacebookUsers.Find(u => u.token == request.Field("access_token"));
+            if (user == null) return WebReply.Fail("400 Bad Request");
+            string[] parts = request.path.Trim('/').Split('/');
+            if (parts.Length == 1 && parts[0] == "me") return WebReply.Text(GraphUser(user));
+            if (parts.Length == 2 && parts[1] == "friends" && parts[0] == user.id)
+                return WebReply.Text("{\"data\":[" + string.Join(",", user.friends.ConvertAll(GraphUser)) + "]}");
+            return WebReply.Fail("404 Not Found");
+        }
+
+        static string GraphUser(FacebookUser user)
+        {
+            return "{\"name\":\"" + user.name + "\",\"id\":\"" + user.id + "\",\"picture\":{\"data\":{\"url\":\"http://profile.fbcdn.example/" + user.id + ".jpg\"}}}";
+        }
 
         // An asset bundle: blank data of the given size around its assets (art is not shipped).
         static WebReply Bundle(UnityEngine.Object mainAsset, int size)
