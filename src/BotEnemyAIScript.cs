@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using VaryingRifles;
-using WeaponSystem;
 
 /// <summary>
 /// Bot AI. It picks the nearest eligible target and chases it on the NavMesh. When a ray from the
@@ -136,7 +134,7 @@ public class BotEnemyAIScript : Photon.MonoBehaviour
                 {
                     if (!_target.gameObject.Equals(this.gameObject))
                     {
-                        if (_target.GetComponent<PlayerCategory>().playerType == PlayerType.Player 
+                        if (_target.GetComponent<PlayerCategory>().playerType == PlayerCategory.PlayerType.Human 
 							&& PlayerManager.GetPlayerGodMode(_target.gameObject.GetPhotonView().owner))
 							{
 								continue;
@@ -176,7 +174,7 @@ public class BotEnemyAIScript : Photon.MonoBehaviour
 		if (target)
 		{
 			// The bot stops shooting god-mode players and looks for another target.
-			if (target.GetComponent<PlayerCategory> ().playerType == PlayerType.Player && PlayerManager.GetPlayerGodMode (target.gameObject.GetPhotonView ().owner)) {
+			if (target.GetComponent<PlayerCategory> ().playerType == PlayerCategory.PlayerType.Human && PlayerManager.GetPlayerGodMode (target.gameObject.GetPhotonView ().owner)) {
 				botShoot = false;
 				StartCoroutine ("SwitchTarget");
 			}

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using UnityEngine;
-using Photon;
 
 public class LoginMenuHUD : MonoBehaviour 
 {

@@ -6,6 +6,7 @@ public class PlayerCategory : MonoBehaviour {
 	{
 		Human,
 		Robot,
+		Player = Human,
 	}
 	
 	public PlayerType playerType;

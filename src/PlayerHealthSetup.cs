@@ -347,7 +347,7 @@ public class PlayerHealthSetup : Photon.MonoBehaviour
 		{
 			if (shooter != null)
 			{
-				if (shooter.GetComponent<PlayerCategory>().playerType == PlayerTypeEnum.Human)
+				if (shooter.GetComponent<PlayerCategory>().playerType == PlayerCategory.PlayerType.Human)
 				{
 					PlayerManager.SetKillCount(killer, PlayerManager.GetKillCount(killer) + 1);
 					PlayerManager.SetPlayerPoints(killer, PlayerManager.GetPlayerPoints(killer) + PlayerManager.GetPointToTween(killer));

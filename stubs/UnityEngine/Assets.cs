@@ -77,6 +77,11 @@ namespace UnityEngine
         public Color color = Color.white;
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; name = source.name; }
+        readonly System.Collections.Generic.Dictionary<string, Texture> m_textures = new System.Collections.Generic.Dictionary<string, Texture>();
+        public void SetTexture(string propertyName, Texture texture)
+        {
+            if (propertyName == "_MainTex") mainTexture = texture; else m_textures[propertyName] = texture;
+        }
     }
 
     public sealed class Mesh : Object

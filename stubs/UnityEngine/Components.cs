@@ -23,6 +23,21 @@ namespace UnityEngine
         public Material sharedMaterial { get { return material; } set { material = value; } }
         public Material[] materials { get { return m_materials; } set { m_materials = value; } }
         public Material[] sharedMaterials { get { return m_materials; } set { m_materials = value; } }
+
+        // Seen when enabled and inside the view of an enabled camera.
+        public bool isVisible
+        {
+            get
+            {
+                if (!enabled || !gameObject.activeInHierarchy) return false;
+                foreach (Camera c in Camera.allCameras)
+                {
+                    Vector3 v = c.WorldToViewportPoint(transform.position);
+                    if (v.z > 0f && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f) return true;
+                }
+                return false;
+            }
+        }
     }
 
     public class MeshRenderer : Renderer { }
@@ -81,6 +96,8 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f;
         public bool orthographic;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public int cullingMask = -1;
         float? m_aspect;
 
         public float aspect { get { return m_aspect ?? (float)Screen.width / Screen.height; } set { m_aspect = value; } }
@@ -122,6 +139,8 @@ namespace UnityEngine
             return new Ray(near, far - near);
         }
     }
+
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Collider : Component
     {
@@ -180,10 +199,42 @@ namespace UnityEngine
         }
     }
 
+    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+
+    /// <summary>Integrated each fixed step: gravity, forces, drag; it stops where it first touches a collider.</summary>
     public sealed class Rigidbody : Component
     {
-        public bool freezeRotation;
+        public bool freezeRotation, isKinematic, useGravity = true;
+        public float mass = 1f, drag, angularDrag = 0.05f;
+        public Vector3 velocity, angularVelocity;
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+
+        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
+        public void AddForce(Vector3 force, ForceMode mode) { velocity += Change(force, mode); }
+        public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
+        public void AddTorque(Vector3 torque, ForceMode mode) { angularVelocity += Change(torque, mode); }
+
+        Vector3 Change(Vector3 v, ForceMode mode)
+        {
+            switch (mode)
+            {
+                case ForceMode.Force: return v * (Time.fixedDeltaTime / mass);
+                case ForceMode.Acceleration: return v * Time.fixedDeltaTime;
+                case ForceMode.Impulse: return v / mass;
+                default: return v;
+            }
+        }
+
+        internal void Step(float dt)
+        {
+            if (isKinematic) return;
+            if (useGravity) velocity += Physics.gravity * dt;
+            velocity *= Mathf.Clamp01(1f - drag * dt);
+            angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
+            transform.position += velocity * dt;
+            if (!freezeRotation && angularVelocity.sqrMagnitude > 0f)
+                transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt * Mathf.Rad2Deg, angularVelocity.normalized) * transform.rotation;
+        }
     }
 
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
@@ -191,7 +242,8 @@ namespace UnityEngine
     public sealed class CharacterController : Collider
     {
         public Vector3 center = Vector3.zero;
-        public float radius = 0.5f, height = 2f;
+        public float radius = 0.5f, height = 2f, slopeLimit = 45f;
+        public CollisionFlags collisionFlags { get; private set; }
         public Vector3 velocity { get; private set; }
         public bool isGrounded { get; private set; }
 

@@ -151,6 +151,8 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception exception) { Write("Error: ", exception); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         static void Write(string level, object message)
         {
             string line = level + (message == null ? "Null" : message.ToString());
@@ -176,7 +178,32 @@ namespace UnityEngine
     public static class Screen
     {
         public static int width = 1024, height = 768;
-        public static bool lockCursor, showCursor = true;
+        public static bool lockCursor, showCursor = true, fullScreen;
+    }
+
+    public static class QualitySettings
+    {
+        public static readonly string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
+        static int s_level = 3;
+        public static int antiAliasing;
+        public static int GetQualityLevel() { return s_level; }
+        public static void SetQualityLevel(int index) { s_level = Mathf.Clamp(index, 0, names.Length - 1); }
+        public static void IncreaseLevel(bool applyExpensiveChanges = false) { SetQualityLevel(s_level + 1); }
+        public static void DecreaseLevel(bool applyExpensiveChanges = false) { SetQualityLevel(s_level - 1); }
+        internal static void Reset() { s_level = 3; antiAliasing = 0; }
+    }
+
+    public struct LayerMask
+    {
+        /// <summary>The project's layer names by index: Unity's built-in ones, and those the host adds.</summary>
+        public static readonly string[] layerNames = MakeNames();
+        static string[] MakeNames()
+        {
+            var names = new string[32];
+            names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI";
+            return names;
+        }
+        public static int NameToLayer(string layerName) { return Array.IndexOf(layerNames, layerName); }
     }
 
     // ---------------------------------------------------------------- coroutines

@@ -147,6 +147,34 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~4;
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
+        static readonly HashSet<long> s_contacts = new HashSet<long>();
+
+        // Moves the bodies; a body whose collider comes to touch another solid collider stops there,
+        // and both get OnCollisionEnter.
+        internal static void Step(float dt)
+        {
+            List<Collider> solids = Object.FindObjectsOfType(typeof(Collider)).Cast<Collider>().Where(c => c.enabled && !c.isTrigger).ToList();
+            var now = new HashSet<long>();
+            foreach (Rigidbody body in Object.FindObjectsOfType(typeof(Rigidbody)).Cast<Rigidbody>().ToList())
+            {
+                Vector3 before = body.transform.position;
+                body.Step(dt);
+                foreach (Collider mine in body.GetComponents<Collider>().Where(c => c.enabled && !c.isTrigger))
+                    foreach (Collider other in solids)
+                    {
+                        if (other.gameObject == body.gameObject || !mine.bounds.Intersects(other.bounds)) continue;
+                        long key = ((long)mine.instanceId << 32) | (uint)other.instanceId;
+                        now.Add(key);
+                        if (s_contacts.Contains(key)) continue;
+                        if (!body.isKinematic) { body.transform.position = before; body.velocity = Vector3.zero; }
+                        mine.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = other }, SendMessageOptions.DontRequireReceiver);
+                        other.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = mine }, SendMessageOptions.DontRequireReceiver);
+                    }
+            }
+            s_contacts.Clear();
+            s_contacts.UnionWith(now);
+        }
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
 

@@ -101,7 +101,7 @@ namespace UnityEngine
             {
                 var hit = new WWW(url);
                 EngineHost.downloads.Remove(hit);
-                hit.m_reply = new WebReply { assetBundle = cached };
+                hit.m_reply = new WebReply { assetBundle = cached.Reload() };
                 hit.isDone = true;
                 return hit;
             }
@@ -160,6 +160,8 @@ namespace UnityEngine
         public Object mainAsset { get; private set; }
         public Object Load(string name) { return m_assets.Concat(new[] { mainAsset }).FirstOrDefault(a => a != null && a.name == name); }
         public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
+        // Loading a cached bundle again makes a new bundle object of the same contents.
+        internal AssetBundle Reload() { return new AssetBundle(mainAsset, m_assets); }
     }
 
     public static class Caching

@@ -272,3 +272,38 @@ public class LibraryTests : Scene
         Assert.Contains("We hit it", EngineHost.Logs);
     }
 }
+
+public class KongregateTests : Scene
+{
+    [Fact]
+    public void KongregatePageTellsTheGameItsUser()
+    {
+        EngineHost.Platform = RuntimePlatform.WindowsWebPlayer;
+        var go = new GameObject("Kongregate");
+        go.SetActive(false);
+        go.AddComponent<KongregateScript>().kongregate_Txt = new TextAsset("function getQueryStringParameterByName(name, url) {}");
+        go.SetActive(true);
+        Frames(2);
+        Assert.Contains(EngineHost.ExternalCalls, c => c.Contains("SendMessage(\"Kongregate\",\"SetMyURL\",document.location.href)"));
+
+        // The page answers as its script would: the URL, then each query parameter asked for.
+        string url = "http://www.kongregate.com/games/dev/paintball?kongregate_user_id=77&kongregate_username=ann";
+        try
+        {
+            go.SendMessage("SetMyURL", url);
+            Assert.Equal("getQueryStringParameterByName(kongregate_user_id," + url + ")", EngineHost.ExternalCalls.Last());
+            go.SendMessage("SetKongregateUserID", "77");
+            Assert.Equal("getQueryStringParameterByName(kongregate_username," + url + ")", EngineHost.ExternalCalls.Last());
+            go.SendMessage("SetKongregateUserName", "ann");
+
+            Assert.True(KongregateScript.isKongrenateLogin);
+            Assert.Equal(KongregateScript.Kongregate.loggedIn, KongregateScript.kongregateStatus);
+            Assert.Equal(new[] { "77", "ann" }, new[] { KongregateScript.kongregateUserID, KongregateScript.kongregateUserName });
+        }
+        finally
+        {
+            KongregateScript.isKongrenateLogin = false;
+            KongregateScript.kongregateUserID = KongregateScript.kongregateUserName = null;
+        }
+    }
+}

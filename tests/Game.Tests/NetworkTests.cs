@@ -14,13 +14,15 @@ public class NetworkTests : Scene
         });
     }
 
-    [Fact]
-    public void OwnerStreamsPositionAndRemoteCopyMovesTowardIt()
+    [Theory]
+    [InlineData(typeof(PlayerNetworkScript))]
+    [InlineData(typeof(BotNetworkScript))]
+    public void OwnerStreamsPositionAndRemoteCopyMovesTowardIt(System.Type script)
     {
         JoinNewRoom();
-        NetworkPrefab<BotNetworkScript>("Agent");
-        GameObject mine = PhotonNetwork.Instantiate("Agent", new Vector3(5, 0, 0), Quaternion.Euler(0, 90, 0), 0);
-        GameObject remote = PhotonCloud.Instantiate(PhotonCloud.AddPlayer("Bob"), "Agent", Vector3.zero, Quaternion.identity);
+        EngineHost.Resources["Body"] = EngineHost.Prefab("Body", go => go.AddComponent<PhotonView>().observed = go.AddComponent(script));
+        GameObject mine = PhotonNetwork.Instantiate("Body", new Vector3(5, 0, 0), Quaternion.Euler(0, 90, 0), 0);
+        GameObject remote = PhotonCloud.Instantiate(PhotonCloud.AddPlayer("Bob"), "Body", Vector3.zero, Quaternion.identity);
         Frames(10);
         Assert.Equal(new Vector3(5, 0, 0), mine.transform.position);
 
