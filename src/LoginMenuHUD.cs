@@ -493,6 +493,8 @@ public class LoginMenuHUD : MonoBehaviour
                 errorPopupPanel.SetActive(true);
                 errorPopupPanel.transform.Find("Label").GetComponent<UILabel>().text = "Registration Successful !!!\n\nPlease Wait...\n\nLogging In..";
                 errorPopupPanel.transform.Find("OK").gameObject.SetActive(false);
+                userNameInput.value = pb_username;
+                StartCoroutine(LoginCheck(pb_password));
             }
         }
     }

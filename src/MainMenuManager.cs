@@ -821,6 +821,7 @@ public class MainMenuManager : MonoBehaviour {
             PlayerPrefs.SetString("Pasword", passwordInput.text);
         }
 
+        yield return StartCoroutine(PlayerStatistics.instance.LoggedIn(id));
         // CUSTOM MAP
         if (!PlayerStatistics.instance.demoAccount)
         {
@@ -844,7 +845,6 @@ public class MainMenuManager : MonoBehaviour {
             notificationLabel.text = string.Empty;
         }
 
-        yield return StartCoroutine(PlayerStatistics.instance.LoggedIn(id));
         DestroyLoader();
         PlayerStatistics.instance.SetColor();
 
@@ -1695,7 +1695,7 @@ public class MainMenuManager : MonoBehaviour {
 
     IEnumerator ShowSeverPanelFB(int id, string userName)
     {
-        PlayerStatistics.instance.LoggedIn(id);
+        yield return StartCoroutine(PlayerStatistics.instance.LoggedIn(id));
         PlayerStatistics.instance.SetColor();
 
         playerNameLabel.text = PhotonNetwork.playerName;
@@ -1734,6 +1734,7 @@ public class MainMenuManager : MonoBehaviour {
             mapNameInput.selection = "NO MAP CREATED";
         }
         notificationLabel.text = string.Empty;
+        BattleModeClick();
         Debug.Log("LogIn Complete " + id);
     }
 

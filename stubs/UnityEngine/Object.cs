@@ -59,8 +59,12 @@ namespace UnityEngine
         {
             if (typeof(GameObject).IsAssignableFrom(type))
                 return EngineHost.SceneObjects().Where(g => g.activeInHierarchy).ToArray();
-            return EngineHost.SceneObjects().Where(g => g.activeInHierarchy)
+            Component[] found = EngineHost.SceneObjects().Where(g => g.activeInHierarchy)
                 .SelectMany(g => g.components).Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+            // As Unity, the array is of the type asked for, so `as T[]` works on it.
+            Array typed = Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Length);
+            Array.Copy(found, typed, found.Length);
+            return (Object[])typed;
         }
 
         internal Object ShallowCopy()
