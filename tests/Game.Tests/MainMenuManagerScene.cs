@@ -11,20 +11,7 @@ public class MainMenuManagerScene
     public GameObject root;
     public MainMenuManager manager;
 
-    /// <summary>A component at a path under a root, making the objects on the way.</summary>
-    public static T At<T>(GameObject root, string path) where T : Component
-    {
-        Transform t = root.transform;
-        foreach (string part in path.Split('/'))
-        {
-            Transform next = t.Find(part);
-            if (next == null) { next = new GameObject(part).transform; next.parent = t; }
-            t = next;
-        }
-        return t.GetComponent<T>() ?? t.gameObject.AddComponent<T>();
-    }
-
-    public T At<T>(string path) where T : Component { return At<T>(root, path); }
+    public T At<T>(string path) where T : Component { return MenuScene.At<T>(root, path); }
     public GameObject Go(string path) { return At<Transform>(path).gameObject; }
 
     /// <summary>Forgets the profile singleton of an earlier test; the level is loaded, Start runs on the next frame.</summary>
