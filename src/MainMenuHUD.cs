@@ -169,7 +169,7 @@ public class MainMenuHUD : MonoBehaviour
         playerLevelInfo.text = "LEVEL : " + PlayerStatistics.instance.levelTag + " [ " + PlayerStatistics.instance.level + " ] ";
 
         //START : FILL ALL THE DYNAMIC CUSTOM MAPS HERE TO  BE LOADED
-        if (customMapsList != null)
+        if (customMapsList != null && customMapsList.Count > 0)
         {
             foreach (string mapName in customMapsList)
             {
@@ -177,8 +177,7 @@ public class MainMenuHUD : MonoBehaviour
                 // the popup collects duplicate map names.
                 customMapInputList.items.Add(mapName);
             }
-            // Selects the first custom map by default; an empty but non-null list throws here,
-            // since only null falls back to the placeholder entry.
+            // Selects the first custom map by default; with no maps the placeholder entry is shown.
             customMapInputList.selection = customMapsList[0];
         }
         else

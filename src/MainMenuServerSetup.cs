@@ -137,8 +137,9 @@ public class MainMenuServerSetup : MonoBehaviour {
 	}
 	
 	private void UpdateRoomsInformation () {
-		// Indexes currentRoomList by line index, so it needs at least as many rooms as lines.
-		for (int i = 0; i < currentRoomLine_List.Count; i++) {
+		// Line i shows the i-th room that is not over, as lines are made only for those rooms.
+		RoomInfo[] currentRoomList = System.Array.FindAll(this.currentRoomList, room => RoomManager.GetRoomState(room) != NetRoomState.GameOver);
+		for (int i = 0; i < currentRoomLine_List.Count && i < currentRoomList.Length; i++) {
 			if (RoomManager.GetRoomState(currentRoomList[i]) != NetRoomState.GameOver) {
 				if (currentRoomLine_List[i].gameObject) {
 					currentRoomLine_List[i].gameObject.SetActive(true);
@@ -218,9 +219,8 @@ public class MainMenuServerSetup : MonoBehaviour {
 	}
 	
 	private void CreateNew_ServerLine() {
-		// Adds one line per new room, e.g. going from 2 rooms to 5 adds 3, but it tests the state
-		// of rooms 0 to 2 rather than the new ones.
-		for (int i = 0; i < currentRoomList.Length - oldListLength; i++) {
+		// Adds one line per new room that is not over, e.g. going from 2 rooms to 5 tests rooms 2 to 4.
+		for (int i = oldListLength; i < currentRoomList.Length; i++) {
 			if (RoomManager.GetRoomState(currentRoomList[i]) != NetRoomState.GameOver) {
 				newRoomLine_Created = Instantiate(newRoomLinePrefab, new Vector3(0,0,0), Quaternion.identity) as GameObject;
 				newRoomLine_Created.transform.parent = serverGridGO.transform;
@@ -236,9 +236,10 @@ public class MainMenuServerSetup : MonoBehaviour {
 	
 	private void CleanUp_ServerLines () {
 		
-		// Walks down from the old count to the new one, e.g. from 5 to 3 it handles indices 4 and
-		// 3.
-		for (int i = oldListLength - 1; i > currentRoomList.Length - 1; i--) {
+		// Walks down from the line count to the count of rooms that are not over, e.g. from 5 to 3
+		// it handles indices 4 and 3.
+		int openRooms = System.Array.FindAll(currentRoomList, room => RoomManager.GetRoomState(room) != NetRoomState.GameOver).Length;
+		for (int i = currentRoomLine_List.Count - 1; i > openRooms - 1; i--) {
 			if (currentRoomLine_List[i].gameObject) {
 				Destroy(currentRoomLine_List[i].gameObject);
 				currentRoomLine_List.Remove(currentRoomLine_List[i].gameObject);

@@ -78,10 +78,11 @@ public static class PhotonCloud
         return p;
     }
 
-    /// <summary>Another player leaves: their objects go, and the master role may pass on.</summary>
+    /// <summary>Another player leaves their room: in the local client's room their objects go, and the master role may pass on.</summary>
     public static void RemovePlayer(PhotonPlayer player)
     {
-        Room room = PhotonNetwork.room;
+        Room room = rooms.First(r => r.players.Contains(player));
+        if (room != PhotonNetwork.room) { Remove(room, player); return; }
         int master = room.masterClientId;
         PhotonNetwork.DestroyOwned(player);
         Remove(room, player);

@@ -110,7 +110,7 @@ public class LibraryTests : Scene
         Assert.Equal(new[] { true, false, true, false, false }, hud.panels.Select(p => p.activeSelf));
         Assert.Equal(0.866f, hud.backGroundPanel.transform.Find("ScaleObject").localPosition.z, 3);
 
-        EngineHost.Reset();
+        NewGame();
         HUDScript.PlayerLoggedIn = true;
         try { hud = Menu(); }
         finally { HUDScript.PlayerLoggedIn = false; }

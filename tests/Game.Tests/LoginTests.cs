@@ -7,16 +7,6 @@ public class LoginTests : Scene
 {
     const string Basic = "BottomLeftAnchor/BasicLogin_Screen/";
 
-    static MenuScene LoggedIn(MenuScene scene, string name, string password)
-    {
-        scene.Frames(3);
-        scene.Input(Basic + "Name_Input/UsernameInput").value = name;
-        scene.Input(Basic + "Pass_Input/PassInput").value = password;
-        scene.login.SendMessage("OnLogIn_Click");
-        scene.Frames(40);
-        return scene;
-    }
-
     [Fact]
     public void OutdatedVersionShowsTheVersionPanelInsteadOfTheLogin()
     {
@@ -24,7 +14,7 @@ public class LoginTests : Scene
         current.Frames(5);
         Assert.True(current.login.gameObject.activeSelf);
 
-        EngineHost.Reset();
+        NewGame();
         MenuScene outdated = MenuScene.Build(s => s.server.LatestVersion = "2.00");
         outdated.Frames(5);
         Assert.False(outdated.login.gameObject.activeSelf);
@@ -42,7 +32,7 @@ public class LoginTests : Scene
             ann.maps.Add(new CustomMap { name = "Arena" });
         });
         int id = scene.server.FindAccount("ann").id;
-        LoggedIn(scene, "ann", "secret");
+        scene.LogIn("ann", "secret");
 
         Assert.False(scene.login.gameObject.activeSelf);
         Assert.True(scene.mainMenu.gameObject.activeSelf);
@@ -62,9 +52,9 @@ public class LoginTests : Scene
     {
         MenuScene scene = MenuScene.Build(s => s.server.AddAccount("ann", "secret"));
         scene.Frames(2);
-        LoggedIn(scene, "ann", "wrong");
+        scene.LogIn("ann", "wrong");
         Assert.Equal("Password incorrect. Attempts left: 10", scene.Text("LoginMenuPanel/" + Basic + "BG_SpriteWithLabels/PasswordIncorrect"));
-        LoggedIn(scene, "bob", "secret");
+        scene.LogIn("bob", "secret");
         Assert.Equal("Username incorrect. Attempts left: 9", scene.Text("LoginMenuPanel/" + Basic + "BG_SpriteWithLabels/UsernameIncorrect"));
         Assert.True(scene.login.gameObject.activeSelf);
     }
@@ -72,7 +62,7 @@ public class LoginTests : Scene
     [Fact]
     public void SuccessfulLoginIsRememberedForTheNextMenu()
     {
-        LoggedIn(MenuScene.Build(s => s.server.AddAccount("ann", "secret")), "ann", "secret");
+        MenuScene.Build(s => s.server.AddAccount("ann", "secret")).LogIn("ann", "secret");
         Assert.Equal(new[] { "ann", "secret", "true" }, new[] { "Username", "Pasword", "LoginRemember" }.Select(k => PlayerPrefs.GetString(k)));
         HUDScript.PlayerLoggedIn = false;
 
@@ -160,7 +150,7 @@ public class LoginTests : Scene
         }
         finally { HUDScript.PlayerLoggedIn = false; LoginMenuHUD.playerName = null; }
 
-        EngineHost.Reset();
+        NewGame();
         scene = MenuScene.Build();
         scene.Frames(2);
         scene.login.SendMessage("OnTryDemo_Click");

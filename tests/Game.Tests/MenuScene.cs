@@ -99,7 +99,13 @@ public class MenuScene
         scene.At<Transform>(rooms + "LeftAnchor/LeftMenu/Buttons/Add New Map");
         foreach (string panel in new[] { "ChangePassPanel", "ErrorPopupPanel", "ColorPickerPanel", "ControlScreen", "OptionsMenuScreen/ChangePassBtn" })
             scene.At<Transform>("MainMenuPanel/CenterAnchor/Screens/" + panel);
-        scene.At<UISprite>("MainMenuPanel/CenterAnchor/Screens/CharacterCustomScreen/BottomLeftPanel/ColorPickButton/ColorPickSprite");
+        scene.At<UISlicedSprite>("MainMenuPanel/CenterAnchor/Screens/CharacterCustomScreen/BottomLeftPanel/ColorPickButton/ColorPickSprite");
+        foreach (string input in new[] { "OldPassInput", "NewPassInput", "ConfirmNewPassInput" }) scene.At<UIInput>("MainMenuPanel/CenterAnchor/Screens/ChangePassPanel/" + input);
+        scene.At<UILabel>("MainMenuPanel/CenterAnchor/Screens/ErrorPopupPanel/Label");
+        scene.At<UIButtonMessage>("MainMenuPanel/CenterAnchor/Screens/ErrorPopupPanel/OK");
+        scene.At<UIGrid>("MainMenuPanel/CenterAnchor/Screens/ColorPickerPanel/ColorPickerGrid");
+        scene.At<UIGrid>(rooms + "RightMenu/ServerList/SubPanel/ServerGrid");
+        scene.At<Transform>(rooms + "RightMenu/FilledSprite (rightmenu)/Room_Blocker");
         scene.At<UIFilledSprite>("LoadingPanel/LoaderProgress");
         scene.At<UILabel>("LoadingPanel/DownloadLabel");
         scene.At<Transform>("LoadingPanel/ImageFile");
@@ -109,6 +115,24 @@ public class MenuScene
         scene.login = scene.At<LoginMenuHUD>("LoginMenuPanel");
         scene.login.logInSounds = new[] { AudioClip.Create("login", 4410, 1, 44100, false, false), AudioClip.Create("fail", 4410, 1, 44100, false, false) };
         scene.mainMenu = scene.At<MainMenuHUD>("MainMenuPanel");
+        scene.mainMenu.paintballObject = EngineHost.Prefab("Paintball", b => At<UISlicedSprite>(b, "Sprite"));
+        scene.mainMenu.paintballColors = new[] { Color.red, Color.green, Color.blue };
+        foreach (string part in new[] { "costume", "helmet", "mask" })
+        {
+            Set(scene.mainMenu, part + "Object", new GameObject(part, typeof(MeshRenderer)));
+            Set(scene.mainMenu, part + "Materials", Enumerable.Range(0, 4).Select(i => new Material((Shader)null) { name = part + i }).ToArray());
+        }
+        var browser = scene.anchor.transform.Find("MainMenuPanel").gameObject.AddComponent<MainMenuServerSetup>();
+        browser.newRoomLinePrefab = EngineHost.Prefab("RoomLine", line =>
+        {
+            foreach (string label in new[] { "MapNameLabel", "MaxPlayersLabel", "LevelRangeLabel" }) At<UILabel>(line, label);
+            At<JoinButton>(line, "Join Button");
+        });
+        browser.newFakeRoomLinePrefab = EngineHost.Prefab("FakeRoomLine", line =>
+        {
+            foreach (string label in new[] { "MapNameLabel", "MaxPlayersLabel", "LevelRangeLabel" }) At<UILabel>(line, label);
+            At<UIButtonMessage>(line, "JoinButton").functionName = "FakeRoomClick";
+        });
         scene.mainMenu.mainMenuScreens = new[] { "ControlScreen", "CharacterCustomScreen", "RoomPanel", "OptionsMenuScreen" }
             .Select(s => scene.anchor.transform.Find("MainMenuPanel/CenterAnchor/Screens/" + s).gameObject).ToList();
         scene.hud = scene.root.AddComponent<HUDScript>();
@@ -119,6 +143,24 @@ public class MenuScene
     }
 
     public void Frames(int count) { for (int i = 0; i < count; i++) EngineHost.Frame(); }
+
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+
+    /// <summary>Logs in through the login panel with a name and password.</summary>
+    public MenuScene LogIn(string name, string password)
+    {
+        Frames(3);
+        Input("BottomLeftAnchor/BasicLogin_Screen/Name_Input/UsernameInput").value = name;
+        Input("BottomLeftAnchor/BasicLogin_Screen/Pass_Input/PassInput").value = password;
+        login.SendMessage("OnLogIn_Click");
+        Frames(40);
+        return this;
+    }
+
+    public GameObject Go(string path) { return anchor.transform.Find(path).gameObject; }
 
     public string Text(string path) { return anchor.transform.Find(path).GetComponent<UILabel>().text; }
     public UIInput Input(string path) { return anchor.transform.Find("LoginMenuPanel/" + path).GetComponent<UIInput>(); }

@@ -10,7 +10,18 @@ public abstract class Scene
 {
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
-    protected Scene() { EngineHost.Reset(); }
+    protected Scene() { NewGame(); }
+
+    /// <summary>A fresh engine, and fresh game state that otherwise outlives a scene.</summary>
+    protected static void NewGame()
+    {
+        EngineHost.Reset();
+        HUDScript.PlayerLoggedIn = false;
+        MainMenuHUD.customMapsList = null;
+        LoginMenuHUD.playerName = null;
+        KongregateScript.isKongrenateLogin = false;
+        KongregateScript.kongregateUserName = KongregateScript.kongregateUserID = null;
+    }
 
     protected static void Frames(int count, float deltaTime = 1f / 60f) { for (int i = 0; i < count; i++) EngineHost.Frame(deltaTime); }
 
