@@ -1442,7 +1442,7 @@ public class MainMenuManager : MonoBehaviour {
 
     void FixedUpdate()
     {
-        if (roomMenuPanel.active && optionsMenuPanel.active)
+        if (mainMenuPanel.active && optionsMenuPanel.active)
         {
             qualityLabel.text = QualitySettings.names[QualitySettings.GetQualityLevel()].ToString();
             antiAliasingLabel.text = QualitySettings.antiAliasing + "X";

@@ -1,6 +1,7 @@
 // Test helper: the older menu scene that MainMenuManager finds by name and path, with the NGUI components it
 // reads, as the level "LoginMenu" (so the game's own reload builds it again). The FPSCoordinator persists from
 // before the level, as it does in the game.
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using WebServices;
@@ -66,22 +67,37 @@ public class MainMenuManagerScene
             At<UIInput>("LoginMenuPanel/RegisterPanel/CenterAnchor/" + input);
         At<UITexture>("LoginMenuPanel/RegisterPanel/CenterAnchor/CaptchaTexture");
         At<UILabel>("LoginMenuPanel/RegisterPanel/RegisterPopupPanel/Label");
+        foreach (string tab in new[] { "Rooms", "Character", "Controls" })
+        { At<UISprite>("MainMenuPanel/Tabs/" + tab + "BtnBG"); At<UILabel>("MainMenuPanel/Tabs/" + tab + "BtnLabel"); }
+        At<UISlicedSprite>("MainMenuPanel/CharacterCustomPanel/ColorPickSprite");
+        At<UIGrid>("MainMenuPanel/ColorPickerPanel/ColorPickerGrid");
+        foreach (string part in new[] { "Costume", "Helmet", "Mask" }) At<MeshRenderer>("MainMenuPanel/CharacterCustomPanel/Player/" + part);
+        At<UISlicedSprite>("InputPopup/Ok/Background");
+        At<UILabel>("InputPopup/Ok/Label");
+        At<BoxCollider>("InputPopup/Ok");
 
         var go = new GameObject("MainMenuManager");
         go.AddComponent<AudioSource>();
         manager = go.AddComponent<MainMenuManager>();
         manager.allPanels = new[] { Go("MainMenuPanel"), Go("LoginMenuPanel"), Go("QuitButtonPannel"), Go("LoadingPanel") };
         manager.scaleObject = Go("ScaleObject").transform;
+        manager.paintballColors = new[] { Color.red, Color.green, Color.blue };
+        manager.paintballObject = EngineHost.Prefab("PaintBall", ball => MenuScene.At<UISlicedSprite>(ball, "Sprite"));
         var fields = new[] { "m_registerPanel", "LoginMenuPanel/RegisterPanel", "gameFinishedPopupPanel", "GameFinishedPopup",
-            "inputPopupPanel", "InputPopup", "usernameInputPopupPanel", "UsernamePopup" };
-        for (int i = 0; i < fields.Length; i += 2)
-            typeof(MainMenuManager).GetField(fields[i], BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, Go(fields[i + 1]));
-        typeof(MainMenuManager).GetField("customMapElements", BindingFlags.Instance | BindingFlags.NonPublic)
-            .SetValue(manager, new[] { Go("MainMenuPanel/RoomPanel/CustomMapElement") });
+            "inputPopupPanel", "InputPopup", "usernameInputPopupPanel", "UsernamePopup", "costumeObject", "MainMenuPanel/CharacterCustomPanel/Player/Costume",
+            "helmetObject", "MainMenuPanel/CharacterCustomPanel/Player/Helmet", "maskObject", "MainMenuPanel/CharacterCustomPanel/Player/Mask" };
+        for (int i = 0; i < fields.Length; i += 2) SetField(fields[i], Go(fields[i + 1]));
+        SetField("customMapElements", new[] { Go("MainMenuPanel/RoomPanel/CustomMapElement") });
+        foreach (string part in new[] { "Costume", "Helmet", "Mask" })   // materials named "Helmet 2", ...
+            SetField(part.ToLower() + "Materials", new[] { 0, 1, 2, 3 }.Select(i => new Material((Shader)null) { name = part + " " + i }).ToArray());
+        At<UIInput>("MainMenuPanel/TopLeftAnchor/MottoInput").eventReceiver = go;
+        At<UIInput>("MainMenuPanel/TopLeftAnchor/MottoInput").functionName = "OnSubmitMotto";
         At<UILabel>("UsernamePopup/UsernameInUse").alpha = 0f;
         At<UIInput>("LoginMenuPanel/PassInput").eventReceiver = go;
         At<UIInput>("LoginMenuPanel/PassInput").functionName = "OnSubmitPassword";
     }
+
+    void SetField(string name, object value) { typeof(MainMenuManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, value); }
 
     public UIInput Field(string path) { return At<UIInput>(path); }
     public string Label(string path) { return At<UILabel>(path).text; }

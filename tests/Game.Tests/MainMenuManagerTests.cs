@@ -4,7 +4,7 @@ using UnityEngine;
 using WebServices;
 using Xunit;
 
-// The login paths of the older all-in-one menu (MainMenuManager), driven as the UI and the page drive them.
+// The login paths and menu jobs of the older all-in-one menu (MainMenuManager), driven as the UI and the page drive them.
 public class MainMenuManagerTests : Scene, IDisposable
 {
     const string User = "LoginMenuPanel/UsernameInput", Pass = "LoginMenuPanel/PassInput";
@@ -16,7 +16,17 @@ public class MainMenuManagerTests : Scene, IDisposable
     {
         typeof(PlayerStatistics).GetField("m_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         FPSCoordinator.instance = null;
+        AssetBundleManager.Unload(Factory, 2, true);
     }
+
+    const string Factory = "http://downloads.arena-site.example/unity3d/factoryarea.unity3d", Tabs = "MainMenuPanel/Tabs/";
+    static readonly Color Highlight = new Color(0f, 0f, 0f, 0.3764706f), Plain = new Color(1f, 1f, 1f, 0f);
+
+    void Click(string function, int times = 1) { for (int i = 0; i < times; i++) s.manager.SendMessage(function); }
+    void TryDemo() { Frames(2); Click("TryDemoClick"); Frames(2); }
+    Account LogInAnn() { Account ann = s.server.AddAccount("ann", "secret"); Frames(2); LogIn("ann", "secret"); return ann; }
+    bool[] Screens() { return new[] { "RoomPanel", "CharacterCustomPanel", "ControlPanel", "OptionsMenuPanel" }.Select(p => s.Go("MainMenuPanel/" + p).activeSelf).ToArray(); }
+    Color[] TabColours() { return new[] { "Rooms", "Character", "Controls" }.Select(t => s.At<UISprite>(Tabs + t + "BtnBG").color).ToArray(); }
 
     void LogIn(string name, string password)
     {
@@ -190,5 +200,205 @@ public class MainMenuManagerTests : Scene, IDisposable
         s.manager.SendMessage("TryDemoClick");
         Frames(5);
         Assert.Equal(new[] { "Register", "loginUser:ann", "TryDemo" }, s.server.Tracked);
+    }
+
+    [Fact]
+    public void TabsShowOneScreenAndHighlightTheirButton()
+    {
+        TryDemo();
+        Assert.Equal(new[] { true, false, false, false }, Screens());
+        Assert.Equal(new[] { Highlight, Plain, Plain }, TabColours());
+        Click("CharacterPanelClick");
+        Assert.Equal(new[] { false, true, false, false }, Screens());
+        Assert.Equal(new[] { Plain, Highlight, Plain }, TabColours());
+        Assert.Equal(new Color(0.47058824f, 1f, 0.47058824f, 1f), s.At<UILabel>(Tabs + "CharacterBtnLabel").color);
+        Click("ControlPanelClick");
+        Assert.Equal(new[] { false, false, true, false }, Screens());
+        Assert.Equal(new[] { Plain, Plain, Highlight }, TabColours());
+        Click("OptionsClick");
+        Assert.Equal(new[] { false, false, false, true }, Screens());
+        Assert.Equal(new[] { Plain, Plain, Highlight }, TabColours());
+        Click("RoomPanelClick");
+        Assert.Equal(new[] { true, false, false, false }, Screens());
+
+        s.manager.SendMessage("OpenPanel", "BasicLoginPanel");
+        Assert.Equal(new[] { true, false }, new[] { s.Go("LoginMenuPanel").activeSelf, s.Go("MainMenuPanel").activeSelf });
+        Click("RegisterClick");
+        Click("ShowStartPanel");
+        Assert.False(s.Go("LoginMenuPanel/RegisterPanel").activeSelf);
+        s.manager.SendMessage("OpenPanel", "LoginMenu");
+        Assert.Equal(new[] { true, false }, new[] { s.Go("LoginMenuPanel").activeSelf, s.Go("MainMenuPanel").activeSelf });
+        Assert.False(PlayerStatistics.instance.demoAccount);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void ColourPickerBuildsItsSwatchesOnceAndSavesTheChosenColour()
+    {
+        Account ann = LogInAnn();
+        Click("CharacterPanelClick");
+        Click("CreateColors");
+        Transform grid = s.At<UIGrid>("MainMenuPanel/ColorPickerPanel/ColorPickerGrid").transform;
+        Assert.True(grid.gameObject.activeInHierarchy);
+        Assert.Equal(new[] { Color.red, Color.green, Color.blue }, grid.Cast<Transform>().Select(b => b.GetComponentInChildren<UISlicedSprite>().color));
+        s.manager.SendMessage("SetColour", Color.blue);
+        Click("CreateColors");
+        Assert.Equal(3, grid.childCount);
+        Frames(10);
+        Assert.Equal(Color.blue, PlayerStatistics.instance.paintballColor);
+        Assert.Equal(Color.blue, s.At<UISlicedSprite>("MainMenuPanel/CharacterCustomPanel/ColorPickSprite").color);
+        Assert.Equal("0000FF", ann.profile["paintball_color"]);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void OutfitChoiceDressesThePreviewAndIsSavedForARegisteredPlayer()
+    {
+        Account ann = LogInAnn();
+        s.manager.SendMessage("OnCustomeChange", "Helmet 2");
+        s.manager.OnCharacterCustomize("Mask", 3);
+        Frames(10);
+        const string player = "MainMenuPanel/CharacterCustomPanel/Player/";
+        Assert.Equal(new[] { "Helmet 2", "Mask 3" }, new[] { "Helmet", "Mask" }.Select(p => s.Go(player + p).renderer.material.name));
+        Assert.Equal(new[] { "Helmet 2", "Mask 3" }, new[] { PlayerStatistics.instance.HelmetType, PlayerStatistics.instance.MaskType });
+        Assert.Equal(new[] { "Helmet 2", "Mask 3" }, new[] { ann.profile["HelmetType"], ann.profile["MaskType"] });
+    }
+
+    [Fact]
+    public void SubmittedMottoIsSavedAndReloadedForARegisteredPlayer()
+    {
+        Account ann = LogInAnn();
+        s.Field("MainMenuPanel/TopLeftAnchor/MottoInput").value = "Paint first";
+        s.Field("MainMenuPanel/TopLeftAnchor/MottoInput").Submit();
+        Frames(10);
+        Assert.Equal("Paint first", ann.profile["motto"]);
+        Assert.Equal("Paint first", PlayerStatistics.instance.motto);
+    }
+
+    [Fact]
+    public void OptionsStepQualityAndAntiAliasingWithinTheirBoundsAndShowThem()
+    {
+        TryDemo();
+        Click("OptionsClick");
+        Click("QualityPlusClick", 3);
+        Click("AAPlusClick", 4);
+        Frames(2);
+        Assert.Equal(new object[] { 5, 8, "Fantastic", "8X" }, new object[] { QualitySettings.GetQualityLevel(), QualitySettings.antiAliasing,
+            s.Label("MainMenuPanel/OptionsMenuPanel/QualityLabel"), s.Label("MainMenuPanel/OptionsMenuPanel/AALabel") });
+        Click("QualityMinusClick", 7);
+        Click("AAMinusClick", 2);
+        Frames(2);
+        Assert.Equal(new object[] { 0, 2, "Fastest", "2X" }, new object[] { QualitySettings.GetQualityLevel(), QualitySettings.antiAliasing,
+            s.Label("MainMenuPanel/OptionsMenuPanel/QualityLabel"), s.Label("MainMenuPanel/OptionsMenuPanel/AALabel") });
+    }
+
+    [Fact]
+    public void LogOutClearsTheProfileAndReturnsToTheLogin()
+    {
+        LogInAnn();
+        Click("LogOutClick");
+        Frames(2);
+        Assert.True(s.Go("LoginMenuPanel").activeSelf);
+        Assert.False(s.Go("MainMenuPanel").activeSelf);
+        Assert.Equal(new object[] { 0, "", "", false }, new object[] { PlayerStatistics.instance.playerID, PlayerStatistics.instance.playerName, PlayerStatistics.instance.motto, PlayerStatistics.instance.demoAccount });
+        Assert.Equal(PeerState.JoinedLobby, PhotonNetwork.connectionStateDetailed);   // LogOutClick does not disconnect
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void QuitPanelAndPopupsOpenAndClose()
+    {
+        Frames(2);
+        Click("ShowQuitPanel");
+        Assert.Equal(new[] { false, false, true }, new[] { "LoginMenuPanel", "QuitButtonPannel", "QuitLabelPanel" }.Select(p => s.Go(p).activeSelf));
+        Click("QuitButtonCancel");
+        Assert.Equal(new[] { true, true, false }, new[] { "LoginMenuPanel", "QuitButtonPannel", "QuitLabelPanel" }.Select(p => s.Go(p).activeSelf));
+        Click("QuitApplication");
+        Assert.True(EngineHost.QuitRequested);
+
+        Click("ShowGameFinishedPopup");
+        Assert.True(s.Go("GameFinishedPopup").activeSelf);
+        Click("ClosePopup");
+        Assert.False(s.Go("GameFinishedPopup").activeSelf);
+
+        Click("ShowInputPopup");
+        s.Field("InputPopup/Input").isSelected = true;
+        Frames(1);
+        Assert.False(s.At<BoxCollider>("InputPopup/Ok").enabled);
+        s.Field("InputPopup/Input").value = "Yard";
+        Frames(1);
+        Assert.True(s.At<BoxCollider>("InputPopup/Ok").enabled);
+        Click("PressedOk");
+        Assert.Equal("Yard", Get<string>(s.manager, "m_MapName"));
+        Click("PressedCancel");
+        s.Field("InputPopup/Input").isSelected = false;
+        Assert.False(s.Go("InputPopup").activeSelf);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void RoomSettingSteppersStayWithinTheirBoundsAndShowTheValue()
+    {
+        Frames(2);
+        Click("PlayersPlusClick", 10);
+        Click("ScorePlusClick", 10);
+        Click("TimePlusClick", 5);
+        Assert.Equal(new[] { "16", "500", "16:00" }, new[] { "PlayerLabel", "ScoreLabel", "TimeLabel" }.Select(l => s.Label("MainMenuPanel/RoomPanel/" + l)));
+        Click("PlayersMinusClick", 20);
+        Click("ScoreMinusClick", 10);
+        Click("TimeMinusClick", 10);
+        Assert.Equal(new[] { "4", "100", "4:00" }, new[] { "PlayerLabel", "ScoreLabel", "TimeLabel" }.Select(l => s.Label("MainMenuPanel/RoomPanel/" + l)));
+    }
+
+    [Fact]
+    public void CustomMapsAreForRegisteredPlayersWhoCanOpenTheFieldEditor()
+    {
+        TryDemo();
+        UIPopupList maps = s.At<UIPopupList>("MainMenuPanel/RoomPanel/Maplist");
+        maps.eventReceiver = s.manager.gameObject;
+        maps.functionName = "OnMapChange";
+        maps.selection = "Custom Map";
+        Assert.False(s.Go("MainMenuPanel/RoomPanel/CustomMapElement").activeSelf);
+        Assert.Equal("Register To Use Custom Maps", s.Label("MainMenuPanel/RoomPanel/NotificationLabel"));
+        Frames(400);
+        Assert.Equal("", s.Label("MainMenuPanel/RoomPanel/NotificationLabel"));
+
+        s.manager.SendMessage("OpenPanel", "LoginMenu");
+        s.server.AddAccount("ann", "secret").maps.Add(new CustomMap { name = "Yard" });
+        LogIn("ann", "secret");
+        maps.selection = "Scotla Field";
+        Assert.False(s.Go("MainMenuPanel/RoomPanel/CustomMapElement").activeSelf);
+        maps.selection = "Custom Map";
+        Assert.True(s.Go("MainMenuPanel/RoomPanel/CustomMapElement").activeSelf);
+        Assert.Equal("Yard", s.At<UIPopupList>("MainMenuPanel/RoomPanel/CustomMapList").selection);
+
+        EngineHost.RegisterLevel("fieldeditor");
+        Click("OpenFieldEditor");
+        Frames(1);
+        Assert.Equal("fieldeditor", Application.loadedLevelName);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void WebPlayerDownloadsALevelBundleWithProgressOnceAndCanCancel()
+    {
+        EngineHost.Platform = RuntimePlatform.WindowsWebPlayer;
+        TryDemo();
+        s.manager.SendMessage("FakeRoomClick", "factoryDAY");
+        Assert.Equal(new[] { true, false }, new[] { s.Go("LoadingPanel").activeSelf, s.Go("MainMenuPanel").activeSelf });
+        Assert.Equal("factory", s.At<UISprite>("LoadingPanel/ImageFile").spriteName);
+        Frames(2);
+        Assert.Equal("16.7 %", s.Label("LoadingPanel/DownloadLabel"));
+        Frames(10);
+        Assert.Equal(new object[] { 1f, "100.0 %" }, new object[] { s.At<UIFilledSprite>("LoadingPanel/LoaderProgress").fillAmount, s.Label("LoadingPanel/DownloadLabel") });
+
+        Click("CancelDownloading");
+        Assert.Equal(new[] { false, true }, new[] { s.Go("LoadingPanel").activeSelf, s.Go("MainMenuPanel").activeSelf });
+        s.manager.SendMessage("FakeRoomClick", "factoryDAY");
+        Frames(10);
+        Assert.False(s.Go("LoadingPanel").activeSelf);
+        Assert.Single(s.server.Requests, r => r.url == Factory);
+        Assert.True(AssetBundleManager.CheckBundleLoadStatus(Factory));
+        Assert.Empty(EngineHost.Exceptions);
     }
 }

@@ -55,7 +55,12 @@ public class MenuScene
         var camera = new GameObject("Main Camera").AddComponent<Camera>();
         camera.tag = "MainCamera";
         new GameObject("GameAnalytics").AddComponent<GameAnalyticsSetup>();
-        new GameObject("MenuHelper").AddComponent<MenuHelper>();
+        new GameObject("MenuHelper").AddComponent<MenuHelper>().levels = new[]
+        {
+            new MenuHelper.Level { name = "field1", nametoDisplay = "Scotla Field" },
+            new MenuHelper.Level { name = "factory1", nametoDisplay = "Factory Area" },
+        };
+        foreach (string level in new[] { "ReadyRoom", "fieldeditor", "field1", "Custom Map 1" }) EngineHost.RegisterLevel(level);
 
         scene.root = new GameObject("MainMenu");
         scene.root.SetActive(false);
@@ -108,7 +113,7 @@ public class MenuScene
         scene.At<Transform>(rooms + "RightMenu/FilledSprite (rightmenu)/Room_Blocker");
         scene.At<UIFilledSprite>("LoadingPanel/LoaderProgress");
         scene.At<UILabel>("LoadingPanel/DownloadLabel");
-        scene.At<Transform>("LoadingPanel/ImageFile");
+        scene.At<UISprite>("LoadingPanel/ImageFile");
         scene.At<UILabel>("ServerErrorPanel/Error_Label");
         foreach (string panel in new[] { "LoaderPanel", "VersionFailedPanel", "BackGroundPanel/ScaleObject" }) scene.At<Transform>(panel);
 

@@ -182,3 +182,138 @@ public class MenuTests : Scene
         Assert.Equal(new[] { "Scotla Field|5/8|Day" }, Lines());
     }
 }
+
+public class RoomTests : Scene
+{
+    const string Left = "MainMenuPanel/CenterAnchor/Screens/RoomPanel/LeftAnchor/LeftMenu/";
+    static readonly string[] Lobby = { "LevelName", "GameState", "RoomLevelName", "BotCount" };
+
+    static MenuScene Ann() { return MenuScene.Build(s => s.server.AddAccount("ann", "secret")).LogIn("ann", "secret"); }
+
+    [Fact]
+    public void NewRoomTakesTheSettingsAndOpensTheReadyRoom()
+    {
+        MenuScene scene = Ann();
+        scene.Go(Left + "Level/MapList").GetComponent<UIPopupList>().selection = "Scotla Field";
+        foreach (string click in new[] { "On_IncreaseTimeLimit", "On_DecreaseMaxPlayers", "On_DecreaseScoreLimit", "On_IncreaseScoreLimit" }) scene.mainMenu.SendMessage(click);
+        for (int i = 0; i < 10; i++) scene.mainMenu.SendMessage("On_DecreaseMaxPlayers");
+        Assert.Equal(new[] { "10:00", "4", "150" }, new[] { "TimeInput/TimeLabel", "PlayersInput/MaxPlayerLabel", "ScoreInput/ScoreLabel" }.Select(l => scene.Text(Left + "UserInputs/" + l)));
+
+        scene.mainMenu.OnCreateNew_Room_Click();
+        scene.Go("MainMenuPanel/CenterAnchor/Screens/RoomPanel/CenterAnchor/ServerName_PopUP/Input").GetComponent<UIInput>().value = "Ann's room";
+        scene.mainMenu.OnCreateNewRoom_OkClick();
+        scene.Frames(3);
+
+        Room room = PhotonNetwork.room;
+        Assert.Equal(new object[] { "field1", (int)NetRoomState.GameStartCountdown, 600f, "Ann's room", 4 },
+            new object[] { room.customProperties["LevelName"], room.customProperties["GameState"], room.customProperties["TimeLimit"], room.customProperties["RoomLevelName"], room.maxPlayers });
+        Assert.Equal("ReadyRoom", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void ShowcaseRoomCreatesABotMatchAndGoesStraightIn()
+    {
+        MenuScene scene = Ann();
+        scene.Frames(3);
+        Transform line = scene.Go("MainMenuPanel/CenterAnchor/Screens/RoomPanel/RightMenu/ServerList/SubPanel/ServerGrid").transform.GetChild(0);
+        line.Find("JoinButton").SendMessage("OnClick");
+        scene.Frames(3);
+        Assert.Equal(new object[] { 4, (int)NetRoomState.InMatch, "Scotla Field" },
+            new object[] { PhotonNetwork.room.customProperties["BotCount"], PhotonNetwork.room.customProperties["GameState"], PhotonNetwork.room.customProperties["RoomLevelName"] });
+        Assert.Equal("Custom Map 1", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void JoiningAListedRoomGoesToTheReadyRoomOrTheMatchOrShowsTheError()
+    {
+        var props = new ExitGames.Client.Photon.Hashtable { { "LevelName", "field1" }, { "RoomLevelName", "Scotla Field" }, { "GameState", (int)NetRoomState.GameStartCountdown } };
+        PhotonCloud.CreateRoom("waiting", props, Lobby, 8, "Bob");
+        MenuScene scene = Ann();
+        Transform grid = scene.Go("MainMenuPanel/CenterAnchor/Screens/RoomPanel/RightMenu/ServerList/SubPanel/ServerGrid").transform;
+        grid.Cast<Transform>().Single(l => l.Find("Join Button")).Find("Join Button").SendMessage("OnClick");
+        scene.Frames(3);
+        Assert.Equal("waiting", PhotonNetwork.room.name);
+        Assert.Equal("EB920E", PhotonNetwork.player.customProperties["Colour"]);
+        Assert.Equal("ReadyRoom", Application.loadedLevelName);
+
+        NewGame();
+        props["GameState"] = (int)NetRoomState.InMatch;
+        PhotonCloud.CreateRoom("playing", props, Lobby, 8, "Bob");
+        scene = Ann();
+        scene.Go("MainMenuPanel/CenterAnchor/Screens/RoomPanel/RightMenu/ServerList/SubPanel/ServerGrid/RoomLine(Clone)/Join Button").SendMessage("OnClick");
+        scene.Frames(3);
+        Assert.Equal("field1", Application.loadedLevelName);
+
+        NewGame();
+        PhotonCloud.CreateRoom("full", props, Lobby, 1, "Bob");
+        scene = Ann();
+        scene.Go("MainMenuPanel/CenterAnchor/Screens/RoomPanel/RightMenu/ServerList/SubPanel/ServerGrid/RoomLine(Clone)/Join Button").SendMessage("OnClick");
+        scene.Frames(3);
+        Assert.Equal("Ooops!! Could not connect to the Game!!", scene.Text("ServerErrorPanel/Error_Label"));
+        Assert.True(scene.Go("ServerErrorPanel").activeSelf);
+    }
+
+    [Fact]
+    public void CustomMapsNeedARegisteredPlayerWhoCanOpenTheEditor()
+    {
+        MenuScene scene = Ann();
+        scene.Go(Left + "Level/MapList").GetComponent<UIPopupList>().selection = "Custom Map";
+        scene.mainMenu.OnLevelInput_Change();
+        Assert.True(scene.Go(Left + "MapName").activeSelf && scene.Go(Left + "Buttons/Add New Map").activeSelf);
+        scene.mainMenu.OnAddNewCustomMap();
+        scene.Frames(1);
+        Assert.Equal("fieldeditor", Application.loadedLevelName);
+
+        NewGame();
+        scene = MenuScene.Build();
+        scene.Frames(3);
+        PlayerStatistics.instance.demoAccount = true;
+        scene.mainMenu.gameObject.SetActive(true);
+        scene.Go(Left + "Level/MapList").GetComponent<UIPopupList>().selection = "Custom Map";
+        scene.mainMenu.OnLevelInput_Change();
+        Assert.True(scene.Go(Left + "Labels/NotificationLabel").activeSelf);
+        Assert.False(scene.Go(Left + "MapName").activeSelf || scene.Go(Left + "Buttons/Add New Map").activeSelf);
+    }
+
+    [Fact]
+    public void WebPlayerDownloadsTheLevelBundleOnceWithProgressThenCreatesTheRoom()
+    {
+        EngineHost.Platform = RuntimePlatform.WindowsWebPlayer;
+        MenuScene scene = Ann();
+        scene.Go(Left + "Level/MapList").GetComponent<UIPopupList>().selection = "Factory Area";
+        Call(scene.mainMenu, "StartRoom", "Factory");
+        scene.Frames(2);
+        Assert.True(scene.Go("LoadingPanel").activeSelf);
+        Assert.Equal("factory", scene.Go("LoadingPanel/ImageFile").GetComponent<UISprite>().spriteName);
+        Assert.InRange(scene.Go("LoadingPanel/LoaderProgress").GetComponent<UIFilledSprite>().fillAmount, 0.01f, 0.99f);
+        scene.Frames(10);
+        Assert.Equal("factory1", PhotonNetwork.room.customProperties["LevelName"]);
+
+        PhotonNetwork.LeaveRoom();
+        Application.LoadLevel("StartMenuScene");
+        scene.Frames(5);
+        scene.Go(Left + "Level/MapList").GetComponent<UIPopupList>().selection = "Factory Area";
+        Call(scene.mainMenu, "StartRoom", "Factory");
+        scene.Frames(5);
+        Assert.Single(scene.server.Requests, r => r.url.EndsWith("factoryarea.unity3d"));
+    }
+
+    [Fact]
+    public void GuestIdIsKeptAndFTogglesFullScreen()
+    {
+        MenuScene.Build().Frames(2);
+        string id = GameManagerScript.demo_unique_user_id;
+        Assert.Equal(id, PlayerPrefs.GetString("UUID"));
+        Call(GameObject.Find("GameManager").GetComponent<GameManagerScript>(), "SetDemoUserUniqueID");
+        Assert.Equal(id, GameManagerScript.demo_unique_user_id);
+
+        Input.SetKey(KeyCode.F, true);
+        EngineHost.Frame();
+        Assert.True(Screen.fullScreen);
+        Input.SetKey(KeyCode.F, false);
+        EngineHost.Frame();
+        Input.SetKey(KeyCode.F, true);
+        EngineHost.Frame();
+        Assert.False(Screen.fullScreen);
+    }
+}
