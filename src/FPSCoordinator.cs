@@ -194,6 +194,7 @@ public class FPSCoordinator : MonoBehaviour
     [RPC]
     void UpdateGameStatistics(string text)
     {
+        ((GameStatisticsInput)FindObjectOfType(typeof(GameStatisticsInput))).UpdateGameStatistics(text);
     }
 
     public void NotifyAboutDynamicGameStatistics(string sender, string message, string target)

@@ -48,7 +48,6 @@ public static class PhotonCloud
     internal static void Remove(Room room, PhotonPlayer player)
     {
         room.players.Remove(player);
-        room.buffer.RemoveAll(m => m.sender == player);
         if (room.players.Count == 0) { rooms.Remove(room); return; }
         if (room.masterClientId == player.ID) room.masterClientId = room.players.Min(p => p.ID);
     }
@@ -102,6 +101,16 @@ public static class PhotonCloud
     {
         PhotonNetwork.ExecuteRPC(view, methodName, parameters, sender);
     }
+
+    /// <summary>Another player's buffered RPC: kept in the room for later joiners, and run here.</summary>
+    public static void BufferedRPC(PhotonPlayer sender, PhotonView view, string methodName, params object[] parameters)
+    {
+        PhotonNetwork.room.buffer.Add(new Message { kind = "RPC", name = methodName, target = PhotonTargets.AllBuffered, viewID = view.viewID, args = parameters, sender = sender, view = view });
+        RPC(sender, view, methodName, parameters);
+    }
+
+    /// <summary>The buffered RPCs the local client's room keeps.</summary>
+    public static IList<Message> Buffered { get { return PhotonNetwork.room.buffer; } }
 
     /// <summary>Another player instantiates a network object: its copy appears here, owned by them.</summary>
     public static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)

@@ -267,7 +267,6 @@ public static class PhotonNetwork
     {
         foreach (PhotonView v in PhotonView.All().Where(v => v.instantiated && v.ownerId == owner.ID))
             UnityEngine.Object.Destroy(v.transform.root.gameObject);
-        if (s_room != null) s_room.buffer.RemoveAll(m => m.sender == owner);
     }
 
     public static void RemoveRPCs(PhotonPlayer targetPlayer)

@@ -21,7 +21,7 @@ public class LibraryTests : Scene
     }
 
     // The statistics panel of the PlayerUI: limits, the labels holder and the line prefab.
-    static GameStatisticsHandler KillFeed()
+    internal static GameStatisticsHandler KillFeed()
     {
         var ui = new GameObject("PlayerUI");
         Child(ui, "Camera").AddComponent<Camera>();
