@@ -19,6 +19,7 @@ namespace UnityEngine
         public WrapMode wrapMode;
     }
 
+    [Serializable]
     public sealed class AnimationState
     {
         internal bool playing;
@@ -38,7 +39,8 @@ namespace UnityEngine
     /// <summary>Clips play by name; a state runs its clip's length at its speed, looped ones and ClampForever ones go on.</summary>
     public sealed class Animation : Behaviour, IEnumerable
     {
-        readonly List<AnimationState> m_states = new List<AnimationState>();
+        // Not readonly: an Instantiate copies the clips (each state copied) as Unity copies a prefab's animations.
+        List<AnimationState> m_states = new List<AnimationState>();
         public AnimationClip clip;
         public WrapMode wrapMode;
         public bool playAutomatically = true;
