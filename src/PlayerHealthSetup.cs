@@ -126,6 +126,21 @@ public class PlayerHealthSetup : Photon.MonoBehaviour
             }
         }
     }
+    /// <summary>
+    /// Damage a CharDamageReceiver sends to the owner; at no health the sender gets the kill.
+    /// </summary>
+    [RPC]
+    void TookHit(float damage, PhotonMessageInfo info)
+    {
+        health = Mathf.Clamp(health - Mathf.RoundToInt(damage), 0, 100);
+        playerUISetup.SetPlayerHealth(health / 100F);
+        if (health <= 0)
+        {
+            SaveMatch(info.sender);
+            RespawnPlayer();
+        }
+    }
+
     [RPC]
     void PlayBoomSound()
     {

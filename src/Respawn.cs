@@ -90,6 +90,7 @@ public class Respawn : MonoBehaviour {
 				lowRiskRespawn.Sort(delegate(Respawn r1, Respawn r2) {
 					return r1.safetyScore.CompareTo(r2.safetyScore);
 				});
+				return lowRiskRespawn[lowRiskRespawn.Count - 1];
 		}
 		
 		return null;

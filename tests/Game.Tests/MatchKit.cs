@@ -103,7 +103,8 @@ public static class MatchKit
     static GameObject AdvancedPlayer(GameObject ui, GameObject paintball) => EngineHost.Prefab("AdvancedPlayer", p =>
     {
         p.AddComponent<PhotonView>().observed = p.AddComponent<PlayerNetworkScript>();
-        foreach (Type t in new[] { typeof(MovementAnimationSetup), typeof(PlayerCategory), typeof(CharacterController), typeof(AudioSource) }) p.AddComponent(t);
+        p.AddComponent<PhotonView>().observed = p.AddComponent<MovementAnimationSetup>();
+        foreach (Type t in new[] { typeof(PlayerCategory), typeof(CharacterController), typeof(AudioSource) }) p.AddComponent(t);
         // Switched on for the local player only: by the match set-up, the HUD or the test scene's NetworkManager.
         foreach (Type t in new[] { typeof(PlayerHUDScript), typeof(PlayerShootSetup), typeof(PlayerHealthSetup), typeof(GunAnimationSetup), typeof(PlayerCollectionScript),
             typeof(vp_FPController), typeof(vp_FPInput), typeof(vp_FPWeaponHandler), typeof(vp_FPPlayerEventHandler), typeof(vp_PlayerDamageHandler),

@@ -12,7 +12,7 @@ public class MatchTests : Scene, IDisposable
 
     // The master's launch in a match room: EnteringMatch to every client on the coordinator's view, as the ready
     // room's CheckIfAllPlayersAreReady sends it. Returns the local player's HUD.
-    static PlayerUISetup Launch(string level, float timeLimit = 300f)
+    internal static PlayerUISetup Launch(string level, float timeLimit = 300f)
     {
         FPSCoordinator coordinator = MatchKit.Coordinator();
         PhotonNetwork.playerName = "Ann";
@@ -21,8 +21,8 @@ public class MatchTests : Scene, IDisposable
         Frames(3);
         return Hud();
     }
-    static PlayerUISetup Hud() => GameObject.Find("PlayerUI").GetComponent<PlayerUISetup>();
-    static void Seconds(float seconds) => Frames((int)Math.Round(seconds * 20), 0.05f);
+    internal static PlayerUISetup Hud() => GameObject.Find("PlayerUI").GetComponent<PlayerUISetup>();
+    internal static void Seconds(float seconds) => Frames((int)Math.Round(seconds * 20), 0.05f);
     static void Press(KeyCode key) { Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1); }
     static void Click(PlayerUISetup hud, string button) => hud.transform.Find("Camera/Anchor/" + button).gameObject.SendMessage("OnClick");
     static string[] Texts(Transform line, string labels) => labels.Split(' ').Select(l => line.Find(l).GetComponent<UILabel>().text).ToArray();
