@@ -113,7 +113,7 @@ public class GrenadeEventController : Photon.MonoBehaviour
 								
 								if(myPlayer.GetComponent<PlayerCategory>().playerType == PlayerCategory.PlayerType.Human)
 								{
-									myPlayer.GetPhotonView().photonView.RPC("PlayerYeahSound",myPlayer.GetPhotonView().photonView.owner, hit.transform.root.gameObject);
+									myPlayer.GetPhotonView().photonView.RPC("PlayerHeadShotSound",myPlayer.GetPhotonView().photonView.owner, hit.transform.root.gameObject);
 									Debug.Log("HeadShot sound should be played");
 								}
 								

@@ -115,6 +115,14 @@ public static class MatchKit
         shoot.paintBallPrefab_Remote = paintball;
         shoot.headShotSound = Clip("headshot");
         shoot.reloadGunSounds = new[] { Clip("pistol reload"), Clip("rifle reload") };
+        // The thrown grenades: the paint grenade finds its hits by its own rays, the smoke (flash-bang) one by its collider.
+        GrenadeEventController frag = (shoot.grenade_Prefab = EngineHost.Prefab("Grenade", g => g.AddComponent<Rigidbody>().gameObject.AddComponent<AudioSource>())).AddComponent<GrenadeEventController>();
+        frag.bulletSounds = new[] { Clip("throw"), Clip("grenade splat") };
+        frag.m_splatPrefab = new[] { new DecalType { i_material = new Material((Shader)null) } };
+        frag.m_particleEffect = paintball.GetComponent<PaintBall_BulletScript>().m_particleEffect;
+        shoot.smoke_grenade_prefab = EngineHost.Prefab("SmokeGrenade", g => g.AddComponent<Rigidbody>().gameObject.AddComponent<AudioSource>().gameObject.AddComponent<SphereCollider>().radius = 0.1f);
+        Set(shoot.smoke_grenade_prefab.AddComponent<SmokeGrenadeEventController>(), "smokeReleaseSound", Clip("smoke release"));
+        p.GetComponent<PlayerHealthSetup>().flashBangSmoke = EngineHost.Prefab("FlashBangSmoke", s => s.AddComponent<GrenadeSmokeScript>());
         p.GetComponent<PlayerHealthSetup>().playerJumpSounds = p.GetComponent<PlayerHealthSetup>().playerJumpHitSounds = new[] { Clip("jump") };
         p.GetComponent<PlayerFootStepSoundManager>().m_footStepClips = new[] { Clip("step 1"), Clip("step 2") };
         p.GetComponent<GunAnimationSetup>().tpsGuns = Body(p, "1Pistol", "2Rifle", "3Grenade", "4SmokeGrenade");
@@ -125,7 +133,7 @@ public static class MatchKit
         // First-person weapons: "FPSCamera/0FPS_PistolTransform/0FPS_Pistol/FPS_Pistol(Clone)/fps" and so on, each with
         // its animations and the hand bones holding the spawn point, magazine or grenade.
         At<Camera>(p, "FPSCamera/WeaponCamera");
-        Go(p, "FPSCamera/Grenade_Spawn_Point");
+        Go(p, "FPSCamera/Grenade_Spawn_Point").transform.localPosition = Vector3.forward; // in front, clear of the body
         string[] names = { "Pistol", "Rifle", "Grenade", "SmokeGrenade" }, held = { "Pistol/BulletSpawnPoint", "2Rifle/BulletSpawnPoint", "New_Guns/3Grenade", "New_Guns/SmokeGrenade" };
         string[] clips = { "pistol_fire pistol_reload", "rifle_fire rifle_reload", "FPS_Grenade_Prepare FPS_Grenade_Throw FPS_Grenade_Pullout3" };
         for (int i = 0; i < 4; i++)
