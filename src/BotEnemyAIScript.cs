@@ -202,16 +202,14 @@ public class BotEnemyAIScript : Photon.MonoBehaviour
 
             //---------------For only Shoot the targets by bot---------------
             Vector3 fwd = target.position - transform.position;
-            // The ray starts 2 units above the bot's position. targetDistance is only updated in
-            // ChasePlayer, so while shooting the bot uses the last distance measured during the
-            // chase.
+            // The ray starts 2 units above the bot's position.
             ray.origin = new Vector3(this.transform.position.x, this.transform.position.y + 2, this.transform.position.z);
-            ray.direction = fwd;
+            ray.direction = target.position - ray.origin;
 
             // If the ray hits nothing, botShoot keeps its previous value.
             if (Physics.Raycast(ray, out rayHit))
             {
-                if (rayHit.collider.gameObject.Equals(target.gameObject) && targetDistance < 20f)
+                if (rayHit.collider.gameObject.Equals(target.gameObject) && fwd.magnitude < 20f)
                 {
                     botShoot = true;
                 }

@@ -365,7 +365,7 @@ public class BotEnemyMovementSetup : Photon.MonoBehaviour
 	[RPC]
 	void SwitchTPSGun(int index,bool on)
 	{
-		
+		tpsGuns[index].SetActive(on);
 	}
 
 	

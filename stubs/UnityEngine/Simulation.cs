@@ -180,14 +180,15 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
 
-        // The nearest enabled collider (not a trigger) on the layers of the mask whose world box the ray enters.
+        // The nearest enabled collider (not a trigger) on the layers of the mask whose world box the ray enters;
+        // as in Unity, a collider the ray starts inside is not hit.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
         {
             hitInfo = new RaycastHit();
             bool found = false;
             foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)).Cast<Collider>())
             {
-                if (!c.enabled || c.isTrigger || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (!c.enabled || c.isTrigger || (layerMask & (1 << c.gameObject.layer)) == 0 || c.bounds.Contains(ray.origin)) continue;
                 float enter;
                 Vector3 normal;
                 if (!Enter(c.bounds, ray, out enter, out normal) || enter > distance || (found && enter >= hitInfo.distance)) continue;

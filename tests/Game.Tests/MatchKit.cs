@@ -154,6 +154,7 @@ public static class MatchKit
         a.AddComponent<PhotonView>().observed = a.AddComponent<BotNetworkScript>();
         Off(a.AddComponent<BotEnemyAIScript>());
         BotEnemyMovementSetup movement = a.AddComponent<BotEnemyMovementSetup>();
+        a.AddComponent<PhotonView>().observed = movement; // the body's state stream, as the player's MovementAnimationSetup has
         Off(a.AddComponent<BotShootSetup>()).paintBallPrefab_Remote = paintball;
         Off(a.AddComponent<BotHealthSetup>());
         Off(a.AddComponent<PlayerCategory>()).playerType = PlayerCategory.PlayerType.Robot;

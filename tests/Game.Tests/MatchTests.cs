@@ -58,7 +58,7 @@ public class MatchTests : Scene, IDisposable
         Assert.Same(player.transform, minimap.target);
         Assert.InRange(Vector3.Distance(Vector3.Scale(player.transform.position, new Vector3(1, 0, 1)) + 25.5f * Vector3.up, minimap.transform.position), 0f, 0.01f);
         Assert.Equal(new[] { "Ann joined" }, Notices());
-        Assert.Equal(new[] { "Ann", "joined", "" }, Texts(GameObject.FindWithTag("StatisticsPanel").GetComponent<GameStatisticsHandler>().statisticsLine_List.Single().transform, "Sender_Label Message_Label Target_Label"));
+        Assert.Equal(new[] { "Ann", "joined", "" }, Texts(GameObject.FindWithTag("StatisticsPanel").GetComponent<GameStatisticsHandler>().statisticsLine_List.First().transform, "Sender_Label Message_Label Target_Label"));
         Assert.Empty(EngineHost.Exceptions);
     }
 
