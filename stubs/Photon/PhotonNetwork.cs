@@ -52,7 +52,6 @@ public static class PhotonNetwork
     public static bool isMasterClient { get { return s_room != null && s_room.masterClientId == s_player.ID; } }
     public static PhotonPlayer masterClient { get { return s_room == null ? null : PhotonPlayer.Find(s_room.masterClientId); } }
     public static PhotonPlayer[] playerList { get { return s_room == null ? new[] { s_player } : s_room.players.ToArray(); } }
-    public static PhotonPlayer[] otherPlayers { get { return playerList.Where(p => !p.isLocal).ToArray(); } }
 
     // ---------------------------------------------------------------- connection and rooms
     public static bool ConnectUsingSettings(string gameVersion)

@@ -76,7 +76,6 @@ namespace UnityEngine
         public Texture mainTexture;
         public Color color = Color.white;
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; name = source.name; }
         readonly System.Collections.Generic.Dictionary<string, Texture> m_textures = new System.Collections.Generic.Dictionary<string, Texture>();
         public void SetTexture(string propertyName, Texture texture)
         {

@@ -79,15 +79,12 @@ namespace UnityEngine
             object result = EngineHost.Invoke(this, methodName, value, true);
             return result is IEnumerator ? EngineHost.StartCoroutine(this, (IEnumerator)result, methodName) : null;
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
         public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, methodName); }
-        public void StopAllCoroutines() { EngineHost.StopCoroutines(this, null); }
 
         public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { EngineHost.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return EngineHost.IsInvoking(this, methodName); }
     }
 
     public class Transform : Component, IEnumerable
@@ -134,10 +131,8 @@ namespace UnityEngine
         public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Vector3 TransformPoint(Vector3 position) { return localToWorldMatrix.MultiplyPoint3x4(position); }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 position) { return worldToLocalMatrix.MultiplyPoint3x4(position); }
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
         public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
         public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
@@ -199,11 +194,6 @@ namespace UnityEngine
         public int GetChildCount() { return m_children.Count; }
         public Transform GetChild(int index) { return m_children[index]; }
         public void DetachChildren() { foreach (Transform c in m_children.ToList()) c.parent = null; }
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_parent) if (t == parent) return true;
-            return false;
-        }
 
         // "a/b/c" follows child names from this transform.
         public Transform Find(string name)

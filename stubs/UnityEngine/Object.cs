@@ -39,7 +39,6 @@ namespace UnityEngine
         {
             if (obj) EngineHost.QueueDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (obj) EngineHost.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
@@ -146,10 +145,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return Live().OfType<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return Live().Where(type.IsInstanceOfType).ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type)
-        {
-            return Subtree(false).SelectMany(g => g.Live()).FirstOrDefault(type.IsInstanceOfType);
-        }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -178,12 +173,6 @@ namespace UnityEngine
         {
             EngineHost.Send(Subtree(false).ToList(), methodName, value, options);
         }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            var chain = new List<GameObject>();
-            for (Transform t = m_transform; t != null; t = t.parent) if (t.gameObject.activeInHierarchy) chain.Add(t.gameObject);
-            EngineHost.Send(chain, methodName, value, options);
-        }
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
@@ -209,7 +198,6 @@ namespace UnityEngine
             return EngineHost.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return EngineHost.SceneObjects().Where(g => g.m_tag == tag && g.activeInHierarchy).ToArray();

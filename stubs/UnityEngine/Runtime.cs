@@ -45,7 +45,6 @@ namespace UnityEngine
             get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor; }
         }
         public static bool isLoadingLevel { get { return EngineHost.pendingLevel != null; } }
-        public static int levelCount { get { return EngineHost.Levels.Count; } }
 
         // The project's data folder; like a Unity project it holds a Resources folder.
         public static readonly string dataPath = MakeDataPath();
@@ -82,20 +81,15 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
         public static void SetInt(string key, int value) { s_values[key] = value; }
-        public static void SetFloat(string key, float value) { s_values[key] = value; }
         public static void SetString(string key, string value) { s_values[key] = value; }
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
         static T Get<T>(string key, T defaultValue)
         {
             object v;
             return s_values.TryGetValue(key, out v) && v is T ? (T)v : defaultValue;
         }
-        public static bool HasKey(string key) { return s_values.ContainsKey(key); }
-        public static void DeleteKey(string key) { s_values.Remove(key); }
         public static void DeleteAll() { s_values.Clear(); }
-        public static void Save() { }
     }
 
     public static class Input
@@ -125,7 +119,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return GetButtonUp("mouse:" + button); }
 
         public static float GetAxis(string axisName) { float v; return s_axes.TryGetValue(axisName, out v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return Math.Sign(GetAxis(axisName)); }
         public static bool GetButton(string buttonName) { return s_held.Contains(buttonName); }
         public static bool GetButtonDown(string buttonName) { return s_frameHeld.Contains(buttonName) && !s_previous.Contains(buttonName); }
         public static bool GetButtonUp(string buttonName) { return !s_frameHeld.Contains(buttonName) && s_previous.Contains(buttonName); }

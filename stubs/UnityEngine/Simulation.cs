@@ -113,7 +113,6 @@ namespace UnityEngine
         {
             m_particles.Add(new Particle { position = pos, velocity = velocity, size = size, energy = energy, startEnergy = energy, color = color, rotation = rotation, angularVelocity = angularVelocity });
         }
-        public void ClearParticles() { m_particles.Clear(); }
 
         internal override void EngineUpdate(float deltaTime)
         {
@@ -230,7 +229,6 @@ namespace UnityEngine
 
         public bool SetDestination(Vector3 target) { destination = target; m_stopped = false; return true; }
         public void Stop() { m_stopped = true; velocity = Vector3.zero; }
-        public void Resume() { m_stopped = false; }
 
         internal override void EngineUpdate(float deltaTime)
         {

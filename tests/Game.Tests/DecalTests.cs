@@ -27,7 +27,7 @@ public class DecalTests : Scene
         box.sharedMesh = Box();
         box.transform.position = new Vector3(0, 0, 5);
         var splat = new DecalType { i_material = new Material((Shader)null) };
-        var paint = new Material(splat.i_material);
+        var paint = new Material((Shader)null);
 
         Mesh mesh = DecalCreator.CreateDecalMesh(splat, new Vector3(0.1f, 0.2f, 4.5f), Vector3.forward, box.gameObject);
         Assert.NotEmpty(mesh.triangles);
