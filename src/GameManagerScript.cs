@@ -40,6 +40,15 @@ public class GameManagerScript : MonoBehaviour
         DontDestroyOnLoad(this);
 
         fpsCordinatorScript = GameObject.Find("FPSCoordinator").GetComponent<FPSCoordinator>();
+
+        // The older menu (MainMenuManager) asks for its rooms by message, after its own bundle download.
+        Messenger.AddListener<CreateNewRoomSettings, string>("CreatAndJoinEmptyRoom", (settings, levelName) =>
+        {
+            ReadyRoomScript.newLevelToLoad = levelName;
+            ReadyRoomScript.newLevelName = GameObject.Find("MenuHelper").GetComponent<MenuHelper>().FindLevelDisplayNameByName(levelName);
+            CreateAndJoin(settings);
+        });
+        Messenger.AddListener<string>("JoinRoom", roomName => JoinRoom(System.Array.Find(PhotonNetwork.GetRoomList(), room => room.name == roomName)));
     }
 
 
@@ -89,13 +98,17 @@ public class GameManagerScript : MonoBehaviour
     }
     
     /// <summary>
-    /// Joining during the countdown does nothing here; the ready room scene is loaded by the caller
-    /// instead.
+    /// A player who joined a room in its countdown goes to the ready room; its creator, the master,
+    /// is already on the way there.
     /// </summary>
     void OnJoinedRoom()
     {
         if (RoomManager.state == NetRoomState.GameStartCountdown)
         {
+            if (!PhotonNetwork.isMasterClient)
+            {
+                Application.LoadLevelAsync("ReadyRoom");
+            }
             return;
         }
         else if (RoomManager.state == NetRoomState.InMatch)
@@ -133,7 +146,7 @@ public class GameManagerScript : MonoBehaviour
     {
         this.newRoomSettings = newRoomSettings;
         // LoadCurrentLevel reads this flag after download to choose CreateAndJoin over
-        // StartCreatingRoom; it is never reset to false here.
+        // StartCreatingRoom; CreateRoom and JoinRoom reset it.
         creatingFakeRoom = true;
         if (Application.isWebPlayer)
         {
@@ -279,6 +292,7 @@ public class GameManagerScript : MonoBehaviour
     internal void CreateRoom(CreateNewRoomSettings newRoomSettings)
     {
         this.newRoomSettings = newRoomSettings;
+        creatingFakeRoom = false;
 
         if (Application.isWebPlayer)
         {
@@ -356,6 +370,7 @@ public class GameManagerScript : MonoBehaviour
     {
 		string levelToLoad = RoomManager.GetRoomLevel (roomID);
         roomState = RoomManager.GetRoomState(roomID);
+        creatingFakeRoom = false;
 		Debug.Log("Room State is "+roomState);
         ReadyRoomScript.newLevelToLoad = levelToLoad;
         if (Application.isWebPlayer)
@@ -375,14 +390,8 @@ public class GameManagerScript : MonoBehaviour
         }
         else
         {
+            // OnJoinedRoom loads the ready room, or the level of a match in progress.
             PhotonNetwork.JoinRoom(roomID.name);
-            // Players joining a match already in progress skip the ready room; OnJoinedRoom loads
-            // the level instead.
-            if (roomState == NetRoomState.InMatch)
-            {
-                return;
-            }
-			Application.LoadLevelAsync("ReadyRoom");
         }
     }
 
@@ -428,11 +437,6 @@ public class GameManagerScript : MonoBehaviour
             if (joinClick)
             {
                 PhotonNetwork.JoinRoom(roomID.name);
-                if (roomState == NetRoomState.InMatch)
-                {
-                    yield break;
-                }
-                Application.LoadLevelAsync("ReadyRoom");
             }
             else
             {

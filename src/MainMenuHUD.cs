@@ -165,16 +165,19 @@ public class MainMenuHUD : MonoBehaviour
         {
             playerMotoInput.value = "MOTTO : " + PlayerStatistics.instance.motto;
         }
+        else
+        {
+            playerMotoInput.value = string.Empty;
+        }
 
         playerLevelInfo.text = "LEVEL : " + PlayerStatistics.instance.levelTag + " [ " + PlayerStatistics.instance.level + " ] ";
 
         //START : FILL ALL THE DYNAMIC CUSTOM MAPS HERE TO  BE LOADED
+        customMapInputList.items.Clear();
         if (customMapsList != null && customMapsList.Count > 0)
         {
             foreach (string mapName in customMapsList)
             {
-                // Items are appended without clearing, so this must run only once per component or
-                // the popup collects duplicate map names.
                 customMapInputList.items.Add(mapName);
             }
             // Selects the first custom map by default; with no maps the placeholder entry is shown.
@@ -329,7 +332,7 @@ public class MainMenuHUD : MonoBehaviour
     internal void PrepareServerScreen()
     {
         HUDScript.PlayerLoggedIn = true;
-        playerNameLabel.text = PhotonNetwork.player.name;
+        Start();
         
         roomsMenu_Button.SetActive(true);
         roomsMenu_Screen.SetActive(true);

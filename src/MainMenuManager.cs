@@ -73,6 +73,7 @@ public class MainMenuManager : MonoBehaviour {
     private GameObject loadingImage;
     private WWW bundleWWW;
     private bool cacheDownloadStarted = false;
+    private CreateNewRoomSettings newRoomSettings;
     private UILabel versionLabel;
     private GameAnalyticsSetup gameAnalyticsScript;
     private GameObject mainMenu;
@@ -811,7 +812,7 @@ public class MainMenuManager : MonoBehaviour {
         gameAnalyticsScript.SetUserCustomID("pb:" + id);
         gameAnalyticsScript.SetLoginPlatformEvent("PB");
 
-        playerNameLabel.text = PhotonNetwork.playerName;
+        playerNameLabel.text = PhotonNetwork.playerName = usernameInput.text;
 
         PlayerPrefs.SetString("LoginRemember", "false");
         if (PlayerPrefs.GetString("LoginRemember") == "false")
@@ -1329,7 +1330,7 @@ public class MainMenuManager : MonoBehaviour {
     {
         timeLimit = timeLimitInput;
 
-		CreateNewRoomSettings info = new CreateNewRoomSettings();
+		CreateNewRoomSettings info = newRoomSettings = new CreateNewRoomSettings();
 		info.m_maxPlayers = 8;
 		info.m_scoreLimit = scoreLimit;
 		info.m_respawnWait = 3;
@@ -1402,6 +1403,10 @@ public class MainMenuManager : MonoBehaviour {
             AssetBundleManager.Unload(url, 1, true);
         }
         yield return StartCoroutine(AssetBundleManager.downloadAssetBundle(url, 2));
+        if (!mapAlreadyLoaded)
+        {
+            Messenger.Broadcast("CreatAndJoinEmptyRoom", newRoomSettings, newRoomSettings.m_levelName);
+        }
     }
 
     void CancelDownloading()
@@ -1698,7 +1703,7 @@ public class MainMenuManager : MonoBehaviour {
         yield return StartCoroutine(PlayerStatistics.instance.LoggedIn(id));
         PlayerStatistics.instance.SetColor();
 
-        playerNameLabel.text = PhotonNetwork.playerName;
+        playerNameLabel.text = PhotonNetwork.playerName = userName;
         NGUITools.SetActive(loginMenuPanel, false);
         NGUITools.SetActive(battleLabel, false);
         NGUITools.SetActive(sportLabel, false);

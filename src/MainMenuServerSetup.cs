@@ -91,11 +91,11 @@ public class MainMenuServerSetup : MonoBehaviour {
 	}
 
 	void Update () {
-		currentRoomList = PhotonNetwork.GetRoomList();
+		currentRoomList = System.Array.FindAll(PhotonNetwork.GetRoomList(), room => RoomManager.GetRoomState(room) != NetRoomState.GameOver);
 		Screen.lockCursor = false;
 		
-		// Lines grow or shrink only by the size difference, so line i is matched to room i by
-		// position alone.
+		// Lines grow or shrink only by the size difference, so line i is matched to the i-th room
+		// that is not over by position alone.
 		if (oldListLength < currentRoomList.Length) {
 			CreateNew_ServerLine();
 			oldListLength = currentRoomList.Length;

@@ -22,6 +22,7 @@ public class MainMenuManagerScene
         var scene = new MainMenuManagerScene { server = GameServer.Install() };
         EngineHost.Resources["Loader"] = EngineHost.Prefab("Loader");
         new GameObject("FPSCoordinator", typeof(PhotonView)).AddComponent<FPSCoordinator>();
+        new GameObject("GameManager").AddComponent<GameManagerScript>();
         EngineHost.RegisterLevel("LoginMenu", scene.BuildLevel);
         Application.LoadLevel("LoginMenu");
         EngineHost.Frame();

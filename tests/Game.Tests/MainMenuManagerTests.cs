@@ -76,8 +76,8 @@ public class MainMenuManagerTests : Scene, IDisposable
         Assert.Equal("Yard", s.At<UIPopupList>("MainMenuPanel/RoomPanel/CustomMapList").selection);
         Assert.False(s.Go("LoginMenuPanel").activeSelf);
         Assert.True(s.Go("MainMenuPanel/RoomPanel").activeInHierarchy);
-        Assert.Equal(new[] { "LogOut", "Splat", "Level : 3 - Beginner" },
-            new[] { "MainMenuPanel/TopRightAnchor/LogOut/Label", "MainMenuPanel/TopLeftAnchor/MottoLabel", "MainMenuPanel/TopLeftAnchor/PlayerLevelLabel" }.Select(s.Label));
+        Assert.Equal(new[] { "LogOut", "Splat", "Level : 3 - Beginner", "ann", "ann" }, new[] { "MainMenuPanel/TopRightAnchor/LogOut/Label",
+            "MainMenuPanel/TopLeftAnchor/MottoLabel", "MainMenuPanel/TopLeftAnchor/PlayerLevelLabel", "MainMenuPanel/TopLeftAnchor/Player Name" }.Select(s.Label).Append(PhotonNetwork.playerName));
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -165,7 +165,8 @@ public class MainMenuManagerTests : Scene, IDisposable
         s.manager.SendMessage("GoToServerMenuPanel");
         Frames(60);
         Assert.False(s.Go("UsernamePopup").activeSelf);
-        Assert.Equal(new object[] { 2, "annie" }, new object[] { PlayerStatistics.instance.playerID, PlayerStatistics.instance.playerName });
+        Assert.Equal(new object[] { 2, "annie", "annie", "annie" }, new object[] { PlayerStatistics.instance.playerID, PlayerStatistics.instance.playerName,
+            PhotonNetwork.playerName, s.Label("MainMenuPanel/TopLeftAnchor/Player Name") });
         Assert.False(s.Go("LoginMenuPanel").activeSelf);
         Assert.True(s.Go("MainMenuPanel/RoomPanel").activeInHierarchy);
         Assert.Equal(Color.white, s.At<UISprite>("EuropeCheckmark").color);
@@ -188,6 +189,20 @@ public class MainMenuManagerTests : Scene, IDisposable
         Assert.Equal(new[] { "Invitation Sent to 2 users", "Request Failed. denied", "Post Feed Succesful", "Post Feed Failed : offline" },
             EngineHost.Logs.Where(l => l.StartsWith("Invit") || l.StartsWith("Request") || l.StartsWith("Post Feed")));
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ShowcaseRoomCreatesTheBotRoomAndLoadsItsLevel(bool webPlayer)
+    {
+        if (webPlayer) EngineHost.Platform = RuntimePlatform.WindowsWebPlayer;
+        EngineHost.RegisterLevel("factoryDAY");
+        TryDemo();
+        s.manager.SendMessage("FakeRoomClick", "factoryDAY");
+        Frames(20);
+        Assert.Equal(new object[] { 4, (int)NetRoomState.InMatch, "Scotla Field", "factoryDAY" }, new object[] { PhotonNetwork.room.customProperties["BotCount"],
+            PhotonNetwork.room.customProperties["GameState"], PhotonNetwork.room.customProperties["RoomLevelName"], Application.loadedLevelName });
     }
 
     [Fact]

@@ -32,6 +32,36 @@ public class MenuTests : Scene
     }
 
     [Fact]
+    public void EachLoginShowsItsOwnHeaderAfterAGuestOrAnotherPlayer()
+    {
+        MenuScene scene = MenuScene.Build(s =>
+        {
+            Account zed = s.server.AddAccount("zed", "z");
+            zed.profile["motto"] = "Splat";
+            zed.profile["total_pp"] = "1300";
+            zed.maps.Add(new CustomMap { name = "Yard" });
+            s.server.AddAccount("yan", "y");
+        });
+        string[] Header()
+        {
+            return new[] { scene.Go("MainMenuPanel/TopLeftPanels/PlayerProgressInfo/MottoInput").GetComponent<UIInput>().value,
+                scene.Text("MainMenuPanel/TopLeftPanels/PlayerProgressInfo/PlayerLevelLabel"),
+                string.Join(",", scene.Go(Rooms + "LeftAnchor/LeftMenu/MapName/CustomMapList").GetComponent<UIPopupList>().items) };
+        }
+        scene.Frames(2);
+        scene.login.SendMessage("OnTryDemo_Click");
+        scene.Input("CenterAnchor/PlayerName_PopUP/Input").value = "Gus";
+        scene.Go("LoginMenuPanel/CenterAnchor/PlayerName_PopUP/OK").SendMessage("OnClick");
+        scene.Frames(10);
+        scene.mainMenu.On_LogOutClick();
+        scene.LogIn("zed", "z");
+        Assert.Equal(new[] { "MOTTO : Splat", "LEVEL : Trigger Happy [ 4 ] ", "Yard" }, Header());
+        scene.mainMenu.On_LogOutClick();
+        scene.LogIn("yan", "y");
+        Assert.Equal(new[] { "", "LEVEL : Nobody [ 1 ] ", "NO MAP CREATED" }, Header());
+    }
+
+    [Fact]
     public void TabsShowOneScreenAndHighlightItsButton()
     {
         MenuScene scene = Ann();
@@ -180,6 +210,14 @@ public class MenuTests : Scene
         PhotonCloud.RemovePlayer(Get<System.Collections.Generic.List<PhotonPlayer>>(sunset, "players")[0]);
         scene.Frames(3);
         Assert.Equal(new[] { "Scotla Field|5/8|Day" }, Lines());
+
+        bots.customProperties["GameState"] = (int)NetRoomState.GameOver;
+        scene.Frames(2);
+        Assert.Empty(Lines());
+        PhotonCloud.CreateRoom("deck", Props("field2_Night", "Yukon Field", NetRoomState.GameStartCountdown), Lobby, 8, "Gil");
+        scene.Frames(2);
+        Assert.Equal(new[] { "Yukon Field|1/8|Night" }, Lines());
+        Assert.Equal("deck", grid.GetComponentInChildren<JoinButton>().roomID.name);
     }
 }
 
@@ -245,12 +283,14 @@ public class RoomTests : Scene
         Assert.Equal("field1", Application.loadedLevelName);
 
         NewGame();
+        props["GameState"] = (int)NetRoomState.GameStartCountdown;
         PhotonCloud.CreateRoom("full", props, Lobby, 1, "Bob");
         scene = Ann();
         scene.Go("MainMenuPanel/CenterAnchor/Screens/RoomPanel/RightMenu/ServerList/SubPanel/ServerGrid/RoomLine(Clone)/Join Button").SendMessage("OnClick");
         scene.Frames(3);
         Assert.Equal("Ooops!! Could not connect to the Game!!", scene.Text("ServerErrorPanel/Error_Label"));
         Assert.True(scene.Go("ServerErrorPanel").activeSelf);
+        Assert.Equal("StartMenuScene", Application.loadedLevelName);
     }
 
     [Fact]
@@ -296,6 +336,28 @@ public class RoomTests : Scene
         Call(scene.mainMenu, "StartRoom", "Factory");
         scene.Frames(5);
         Assert.Single(scene.server.Requests, r => r.url.EndsWith("factoryarea.unity3d"));
+    }
+
+    [Fact]
+    public void AfterABotRoomTheWebPlayerStillJoinsAndCreatesRooms()
+    {
+        EngineHost.Platform = RuntimePlatform.WindowsWebPlayer;
+        PhotonCloud.CreateRoom("waiting", new Hashtable { { "LevelName", "field1" }, { "RoomLevelName", "Scotla Field" }, { "GameState", (int)NetRoomState.GameStartCountdown } }, Lobby, 8, "Bob");
+        MenuScene scene = Ann();
+        Transform Grid() { return scene.Go("MainMenuPanel/CenterAnchor/Screens/RoomPanel/RightMenu/ServerList/SubPanel/ServerGrid").transform; }
+        void BackToMenu() { PhotonNetwork.LeaveRoom(); Application.LoadLevel("StartMenuScene"); scene.Frames(5); }
+        Grid().Find("FakeRoomLine(Clone)/JoinButton").SendMessage("OnClick");
+        scene.Frames(15);
+        Assert.Equal("Custom Map 1", Application.loadedLevelName);
+        BackToMenu();
+        Grid().Find("RoomLine(Clone)/Join Button").SendMessage("OnClick");
+        scene.Frames(15);
+        Assert.Equal(new[] { "waiting", "ReadyRoom" }, new[] { PhotonNetwork.room.name, Application.loadedLevelName });
+        BackToMenu();
+        scene.Go(Left + "Level/MapList").GetComponent<UIPopupList>().selection = "Scotla Field";
+        Call(scene.mainMenu, "StartRoom", "Deck");
+        scene.Frames(15);
+        Assert.Equal(new object[] { (int)NetRoomState.GameStartCountdown, "ReadyRoom" }, new object[] { PhotonNetwork.room.customProperties["GameState"], Application.loadedLevelName });
     }
 
     [Fact]
