@@ -26,6 +26,21 @@ public class ChatInput : MonoBehaviour
             FPSCoordinator.instance.NotifyAboutChat(text);
             mInput.value = string.Empty;
         }
+        mInput.isSelected = false;
+    }
+
+    /// <summary>
+    /// Sent by NGUI when the input takes or loses the focus: in a match, keys typed into the chat
+    /// then move, reload and switch nothing. A shot (PlayerShootSetup) or Enter gives them back.
+    /// </summary>
+    void OnSelect(bool selected)
+    {
+        PlayerUISetup hud = transform.root.GetComponent<PlayerUISetup>();
+        if (hud != null)
+        {
+            hud.myPlayer.GetComponent<PlayerShootSetup>().isChatActive = selected;
+            hud.myPlayer.GetComponent<vp_FPInput>().isChatActive = selected;
+        }
     }
 
     public void OnSubmitOtherUserChat(string text)

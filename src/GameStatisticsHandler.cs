@@ -45,8 +45,8 @@ public class GameStatisticsHandler : MonoBehaviour
 	}
 
     /// <summary>
-    /// The values are stored in fields and used by SetupNewLine after the shift finishes, so a
-    /// second call before then overwrites them.
+    /// The values are handed to SetupNewLine, which shows them after the shift finishes, so each
+    /// call keeps its own line.
     /// </summary>
     internal void UpdateGameStatistics(string sender, string message, string target)
     {
@@ -54,10 +54,10 @@ public class GameStatisticsHandler : MonoBehaviour
         this.message = message;
         this.target = target;
 
-        StartCoroutine(SetupNewLine());
+        StartCoroutine(SetupNewLine(sender, message, target));
     }
 
-    internal IEnumerator SetupNewLine()
+    internal IEnumerator SetupNewLine(string sender, string message, string target)
     {
         // Existing lines must move up before the new line is placed at the lower limit, or they
         // would overlap.
@@ -69,9 +69,9 @@ public class GameStatisticsHandler : MonoBehaviour
         statistics_Line.transform.localScale = new Vector3(0.65f, 0.65f, 0.65f);
         statistics_Line.transform.position = gridLowerLimit.position;
         statistics_Line.transform.GetComponent<GameStatisticsLineScript>().LineRemoveAfterSeconds(10);
-        statistics_Line.transform.Find("Sender_Label").GetComponent<UILabel>().text = this.sender; 
-        statistics_Line.transform.Find("Message_Label").GetComponent<UILabel>().text = this.message;
-        statistics_Line.transform.Find("Target_Label").GetComponent<UILabel>().text = this.target;
+        statistics_Line.transform.Find("Sender_Label").GetComponent<UILabel>().text = sender; 
+        statistics_Line.transform.Find("Message_Label").GetComponent<UILabel>().text = message;
+        statistics_Line.transform.Find("Target_Label").GetComponent<UILabel>().text = target;
         statistics_Line.transform.GetComponent<GameStatisticsLineScript>().FadeInThisLine();
         statisticsLine_List.Add(statistics_Line.gameObject);
     }

@@ -20,7 +20,7 @@ public class NetworkManager : Photon.MonoBehaviour
 	void OnPhotonRandomJoinFailed()
 	{
 		// no room to join, so create a new one
-		PhotonNetwork.CreateRoom(null);
+		PhotonNetwork.CreateRoom(null, true, true, 0, new ExitGames.Client.Photon.Hashtable { { "TimeLimit", new CreateNewRoomSettings().m_timeLimit } }, null);
 	}
 	
 	void OnJoinedRoom()
@@ -36,6 +36,7 @@ public class NetworkManager : Photon.MonoBehaviour
 		g.GetComponent<vp_SimpleCrosshair>().enabled = true;
 		
 		g.GetComponent<AudioListener>().enabled = true;
+		g.GetComponent<PlayerHUDScript>().enabled = true;
 		
 		g.GetComponent<GunAnimationSetup>().enabled = true;
 		g.GetComponent<PlayerShootSetup>().enabled = true;

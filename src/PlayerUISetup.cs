@@ -140,7 +140,11 @@ public class PlayerUISetup : MonoBehaviour
         // mouse lock
         Screen.lockCursor = true;
 
-        // timer
+        // timer: the master's start is the room's clock for everyone
+        if (PhotonNetwork.isMasterClient)
+        {
+            RoomManager.SetRoomStartTime();
+        }
         InvokeRepeating("CheckTime", 0.0f, 1.0f);
 
         // sound
@@ -454,10 +458,8 @@ public class PlayerUISetup : MonoBehaviour
            
         if (PhotonNetwork.isMasterClient)
         {
-            // Only the master client ends the match on time. It compares the time since the scene
-            // loaded with the room's "TimeLimit" property, which must be stored as a float for the
-            // cast to succeed.
-            if (Time.timeSinceLevelLoad >= (float)PhotonNetwork.room.customProperties["TimeLimit"])
+            // Only the master client ends the match on time, when the room's clock runs out.
+            if (RoomManager.GetRoomTime() <= 0f)
             {
                 Debug.Log("Time limit reached, match over!");
                 gameTimerLabel.text = "00:00";

@@ -49,8 +49,7 @@ public class ReadyRoomScript : MonoBehaviour
 	}
     
     /// <summary>
-    /// Adds only as many lines as the player list grew by; lines are never removed when players
-    /// leave.
+    /// Adds as many lines as the player list grew by, and removes the last ones when players leave.
     /// </summary>
     void CreateNew_PlayerLine()
     {
@@ -60,6 +59,11 @@ public class ReadyRoomScript : MonoBehaviour
             newPlayerLine_Created.transform.parent = playerGridGO.transform;
             newPlayerLine_Created.transform.localScale = new Vector3(1, 1, 1);
             currentPlayerLine_List.Add(newPlayerLine_Created);
+        }
+        for (int x = currentPlayerLine_List.Count - 1; x >= currentPlayerList.Length; x--)
+        {
+            Destroy(currentPlayerLine_List[x]);
+            currentPlayerLine_List.RemoveAt(x);
         }
         playerGridGO.GetComponent<UIGrid>().repositionNow = true;
         oldListLength = currentPlayerList.Length;

@@ -80,7 +80,8 @@ public static class RoomManager
     }
 
     /// <summary>
-    /// Seconds left in the match: the room's "TimeLimit" less the time since the match level loaded.
+    /// Seconds left in the match: the room's "TimeLimit" less the server time since the master's
+    /// "StartTime" (until that arrives, since the match level loaded), the same on every client.
     /// </summary>
     public static float GetRoomTime()
     {
@@ -88,7 +89,13 @@ public static class RoomManager
         {
             return 0f;
         }
-        return Mathf.Max(0f, (float)PhotonNetwork.room.customProperties["TimeLimit"] - Time.timeSinceLevelLoad);
+        float elapsed = PhotonNetwork.room.customProperties.ContainsKey("StartTime") ? (float)(PhotonNetwork.time - (double)PhotonNetwork.room.customProperties["StartTime"]) : Time.timeSinceLevelLoad;
+        return Mathf.Max(0f, (float)PhotonNetwork.room.customProperties["TimeLimit"] - elapsed);
+    }
+
+    public static void SetRoomStartTime()
+    {
+        SetRoomProperty("StartTime", PhotonNetwork.time);
     }
 
     private static void SetRoomProperty(string key, object value)

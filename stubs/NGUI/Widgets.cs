@@ -72,14 +72,17 @@ public class UIInput : MonoBehaviour
     public string value { get { return mText; } set { mText = value ?? ""; } }
     public string text { get { return value; } set { this.value = value; } }
 
-    /// <summary>One input has the keyboard focus at a time.</summary>
+    /// <summary>One input has the keyboard focus at a time; OnSelect(bool) goes to the input losing it and the one taking it.</summary>
     public bool isSelected
     {
         get { return s_selected == this && s_selected != null; }
         set
         {
-            if (value) s_selected = this;
-            else if (s_selected == this) s_selected = null;
+            if (value == isSelected) return;
+            UIInput previous = s_selected;
+            s_selected = value ? this : null;
+            if (previous != null && previous != this) previous.SendMessage("OnSelect", false, SendMessageOptions.DontRequireReceiver);
+            SendMessage("OnSelect", value, SendMessageOptions.DontRequireReceiver);
         }
     }
 

@@ -52,6 +52,8 @@ public static class PhotonNetwork
     public static bool isMasterClient { get { return s_room != null && s_room.masterClientId == s_player.ID; } }
     public static PhotonPlayer masterClient { get { return s_room == null ? null : PhotonPlayer.Find(s_room.masterClientId); } }
     public static PhotonPlayer[] playerList { get { return s_room == null ? new[] { s_player } : s_room.players.ToArray(); } }
+    /// <summary>The server's clock, the same for every client: here the engine's game time.</summary>
+    public static double time { get { return Time.time; } }
 
     // ---------------------------------------------------------------- connection and rooms
     public static bool ConnectUsingSettings(string gameVersion)

@@ -65,6 +65,10 @@ public class LibraryTests : Scene
 
         Frames(12 * 60);
         Assert.Empty(feed.statisticsLine_List);
+        Call(feed, "UpdateGameStatistics", "Ann", "splatted", "Bob");
+        Call(feed, "UpdateGameStatistics", "Cy", "splatted", "Di");
+        Frames(10);
+        Assert.Equal(new[] { "Ann splatted Bob", "Cy splatted Di" }, feed.statisticsLine_List.Select(l => string.Join(" ", l.GetComponentsInChildren<UILabel>().Select(t => t.text))));
     }
 
     [Fact]

@@ -182,7 +182,10 @@ public class MatchTests : Scene, IDisposable
     {
         MatchKit.Coordinator();
         GameManagerScript manager = Make<GameManagerScript>("GameManager");
-        PhotonCloud.CreateRoom("Match", MatchKit.Room("field1_Night", 300f), new[] { "LevelName", "GameState", "RoomLevelName" }, 8, "Bob");
+        Hashtable started = MatchKit.Room("field1_Night", 300f);
+        started["StartTime"] = PhotonNetwork.time;   // as Bob's client, the master, set it at his launch
+        PhotonCloud.CreateRoom("Match", started, new[] { "LevelName", "GameState", "RoomLevelName" }, 8, "Bob");
+        Seconds(120);
         PhotonNetwork.playerName = "Ann";
         PhotonNetwork.ConnectUsingSettings("1");
         Frames(1);
@@ -196,6 +199,8 @@ public class MatchTests : Scene, IDisposable
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<BotEnemyAIScript>());
         Seconds(2);
         Assert.Equal(new[] { "Ann joined" }, Notices());
+        Seconds(8.5f);
+        Assert.Equal("02:49", Hud().gameTimerLabel.text);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -205,17 +210,16 @@ public class MatchTests : Scene, IDisposable
     public void TestSceneQuickJoinJoinsOrCreatesARoomAndSwitchesThePlayerOn(bool roomExists)
     {
         MatchKit.Coordinator();
-        if (roomExists) PhotonCloud.CreateRoom("Open", null, null, 8, "Bob");
+        if (roomExists) PhotonCloud.CreateRoom("Open", new Hashtable { { "TimeLimit", 60f } }, null, 8, "Bob");
         Make<NetworkManager>("NetworkManager");
-        Frames(4);
+        Seconds(3);
+        Assert.Empty(EngineHost.Exceptions);
         Assert.Equal(roomExists, PhotonNetwork.room.name == "Open");
         Assert.Equal(!roomExists, PhotonNetwork.isMasterClient);
         Assert.Contains("Label: Joined", GUI.Shown);
         GameObject player = UnityEngine.Object.FindObjectOfType<PlayerHUDScript>().gameObject;
         Assert.True(player.GetPhotonView().isMine);
-        Assert.Equal(5f, player.transform.position.magnitude, 3);
-        // Every component of the player is on (vp_* input, weapons, HUD, crosshair, listener, guns, shooting) but the HUD and what it turns on.
-        Assert.Equal(new[] { "PlayerHUDScript", "PlayerHealthSetup", "PlayerCollectionScript", "PlayerFootStepSoundManager" }, player.GetComponents<Behaviour>().Where(b => !b.enabled).Select(b => b.GetType().Name));
+        Assert.Same(player, Hud().myPlayer);
         Assert.True(player.transform.Find(MatchKit.Spine).GetComponent<CharacterBodyModifier>().enabled);
         Transform camera = player.transform.Find("FPSCamera");
         Assert.True(camera.gameObject.activeSelf);

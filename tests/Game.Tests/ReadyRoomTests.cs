@@ -73,6 +73,11 @@ public class ReadyRoomTests : Scene
         PhotonCloud.SetProperties(bob, new Hashtable { { "IsReady", true } });
         Frames(2);
         Assert.Equal(new[] { "Ann Waiting", "Bob Ready" }, Lines());
+        PhotonCloud.AddPlayer("Cy");
+        Frames(2);
+        PhotonCloud.RemovePlayer(bob);
+        Frames(2);
+        Assert.Equal(new[] { "Ann Waiting", "Cy Waiting" }, Lines());
         Assert.Equal(new[] { "PROFILE : Comman", "LEVEL : 4", "Trigger Happy", "KILLS : 3", "DEATHS : 2", "RATIO : 1.50", "MOTTO : Go" },
             new[] { "Profile", "Level", "LevelTag", "KILLS", "DEATHS", "RATIO", "MOTTO" }.Select(l => gui.transform.Find(Info + "PlayerStats_" + l).GetComponent<UILabel>().text));
         Assert.False(gui.transform.Find(Info + "PlayerStats_DemoAccount").gameObject.activeSelf);

@@ -181,6 +181,17 @@ public class WeaponTests : Scene, IDisposable
         Func<string> states = () => string.Concat(new[] { "Rifle_Run", "Pistol_Run", "Rifle_Zoom" }.Select(n => handler.IsStateEnabled(n) ? 1 : 0)) + " " + body.AnimWithGunIndex;
         Action<bool> sprint = down => Input.SetButton("Sprint", down), aim = down => Input.SetMouseButton(1, down);
         Assert.Equal(new[] { "100 100", "000 100", "001 6", "000 100" }, new[] { sprint, sprint, aim, aim }.Select((input, i) => { input(i % 2 == 0); Frames(1); return states(); }));
+        UIInput chat = OnHud<UIInput>("BottomLeftAnchor/ChatPanel/Chat Input");
+        Vector3 at = me.transform.position;
+        chat.isSelected = true;
+        Input.SetAxis("Vertical", 1);
+        Press(KeyCode.Alpha1);
+        Input.SetAxis("Vertical", 0);
+        Assert.Equal("22 100 0100 100 200/200 " + at, Wielded() + " " + me.transform.position);
+        chat.value = "gg";
+        chat.Submit();
+        Press(KeyCode.Alpha1);
+        Assert.Equal("11", Wielded().Substring(0, 2));
         Assert.Empty(EngineHost.Exceptions);
     }
 
