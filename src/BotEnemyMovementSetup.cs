@@ -89,7 +89,7 @@ public class BotEnemyMovementSetup : Photon.MonoBehaviour
 	{
 		if(updatePlayer)
 		{
-			this.transform.FindChild("MaleSoldier").gameObject.SetActiveRecursively(true);
+			this.transform.FindChild("MaleSoldier").gameObject.SetActive(true);
 			
 			if (photonView.isMine)
 			{
@@ -104,7 +104,7 @@ public class BotEnemyMovementSetup : Photon.MonoBehaviour
 		}
 		else
 		{
-			this.transform.FindChild("MaleSoldier").gameObject.SetActiveRecursively(false);
+			this.transform.FindChild("MaleSoldier").gameObject.SetActive(false);
 		}
 
 	}
@@ -287,13 +287,13 @@ public class BotEnemyMovementSetup : Photon.MonoBehaviour
 	[RPC]
 	void ActivatePlayerOnNetwork()
 	{
-	this.transform.FindChild("MaleSoldier").gameObject.SetActiveRecursively(true);
+	this.transform.FindChild("MaleSoldier").gameObject.SetActive(true);
 	}
 
 	[RPC]
 	void DeactivatePlayerOnNetwork()
 	{
-	this.transform.FindChild("MaleSoldier").gameObject.SetActiveRecursively(false);
+	this.transform.FindChild("MaleSoldier").gameObject.SetActive(false);
 	}
 
 	internal void RemovePlayerOnNetwork()

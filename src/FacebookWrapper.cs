@@ -27,8 +27,8 @@ public class FacebookWrapper : MonoBehaviour
 
 	IEnumerator GetFriends () 
 	{
-		WWW www = new WWW ("https://graph.facebook.com/"+ Facebook.instance.GetUserID()+"/friends?access_token=" + Facebook.instance.GetToken() + "&fields=name,picture");
-		Debug.Log("url is : "+"https://graph.facebook.com/"+ Facebook.instance.GetUserID()+"/friends?fields=name,picture");
+		WWW www = new WWW ("https://graph.facebook.com/"+ userID+"/friends?access_token=" + acessToken + "&fields=name,picture");
+		Debug.Log("url is : "+"https://graph.facebook.com/"+ userID+"/friends?fields=name,picture");
 		yield return www;
 		Debug.Log(www.text);
 

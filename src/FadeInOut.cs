@@ -20,6 +20,7 @@ public class FadeInOut : MonoBehaviour
 			m_baseVolume = m_audio.volume;
 			m_basePitch = m_audio.pitch;
 			m_targetPitch = m_basePitch;
+			m_curPitch = m_basePitch;
 			if(!m_soundEnabled)
 			{m_audio.volume = 0f;}
 			else
@@ -48,7 +49,7 @@ public class FadeInOut : MonoBehaviour
 
 			if(Mathf.Abs(m_targetPitch-m_curPitch) > 0.01f)
 			{
-				m_curPitch += Mathf.Sign(m_targetPitch-m_curPitch)*m_fadeSpeed*Time.deltaTime;
+				m_curPitch = Mathf.MoveTowards(m_curPitch, m_targetPitch, m_fadeSpeed*Time.deltaTime);
 				m_audio.pitch = m_curPitch;
 			}
 		}

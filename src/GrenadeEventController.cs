@@ -125,6 +125,7 @@ public class GrenadeEventController : Photon.MonoBehaviour
 								if(botHealthSetupScript)
 								{
 									botHealthSetupScript.shooter = myPlayer.gameObject;
+									botHealthSetupScript.photonView.RPC("BotShooter", botHealthSetupScript.photonView.owner, myPlayer.gameObject);
 									botHealthSetupScript.photonView.RPC("DiePlayer", botHealthSetupScript.photonView.owner,m_owner);	
 								}
 								if(myPlayer.GetComponent<PlayerCategory>().playerType == PlayerCategory.PlayerType.Human)
@@ -162,6 +163,7 @@ public class GrenadeEventController : Photon.MonoBehaviour
 								if(botHealthSetupScript)
 								{
 									botHealthSetupScript.shooter = myPlayer.gameObject;
+									botHealthSetupScript.photonView.RPC("BotShooter", botHealthSetupScript.photonView.owner, myPlayer.gameObject);
 									botHealthSetupScript.photonView.RPC("DiePlayer", botHealthSetupScript.photonView.owner, m_owner);
 									
 									botHealthSetupScript.gameObject.GetComponent<BotEnemyAIScript>().Target = myPlayer.transform;

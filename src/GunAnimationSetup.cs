@@ -140,6 +140,7 @@ public class GunAnimationSetup : Photon.MonoBehaviour
 		playerShootSetup.PlayerDisplayAmmoInfo(movementAnimationScript.GunIndex);
 	}
 	
+	// Buffered, so players who join later see the gun held now.
 	void ChangeGunRenderer()
 	{
 		for(int i = 0; i < tpsGuns.Length; i++)
@@ -147,12 +148,12 @@ public class GunAnimationSetup : Photon.MonoBehaviour
 			if(i == movementAnimationScript.GunIndex - 1)
 			{
 				tpsGuns[i].SetActive(true);
-				photonView.RPC("SwitchTPSGun",PhotonTargets.All, i, true);
+				photonView.RPC("SwitchTPSGun",PhotonTargets.AllBuffered, i, true);
 			}
 			else
 			{
 				tpsGuns[i].SetActive(false);
-				photonView.RPC("SwitchTPSGun",PhotonTargets.All, i, false);
+				photonView.RPC("SwitchTPSGun",PhotonTargets.AllBuffered, i, false);
 			}
 		}
 	}

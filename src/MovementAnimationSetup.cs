@@ -345,9 +345,10 @@ public class MovementAnimationSetup : Photon.MonoBehaviour {
 		// The call is buffered, so players who join later also see the body activated.
 		photonView.RPC("ActivatePlayerOnNetwork",PhotonTargets.OthersBuffered);
 	}
+	// Only the body is switched on and off: its third-person guns keep what SwitchTPSGun left.
 	[RPC]
 	void ActivatePlayerOnNetwork(){
-		transform.FindChild("MaleSoldier").gameObject.SetActiveRecursively(true);
+		transform.FindChild("MaleSoldier").gameObject.SetActive(true);
 	}
 
 	internal void DeactivateMaleSoldier(){		
@@ -357,7 +358,7 @@ public class MovementAnimationSetup : Photon.MonoBehaviour {
 	}
 	[RPC]
 	void DeactivatePlayerOnNetwork(){
-		transform.FindChild("MaleSoldier").gameObject.SetActiveRecursively(false);
+		transform.FindChild("MaleSoldier").gameObject.SetActive(false);
 	}
 
 	internal void RemovePlayerOnNetwork(){

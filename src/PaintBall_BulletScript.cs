@@ -129,6 +129,7 @@ public class PaintBall_BulletScript : Photon.MonoBehaviour
 	                            if (bot)
 	                            {
 	                                bot.shooter = myPlayer.gameObject;
+	                                bot.photonView.RPC("BotShooter", bot.photonView.owner, myPlayer.gameObject);
 	                                bot.photonView.RPC("KillHeadShotPlayer", bot.photonView.owner, m_owner);
 	
 	                            }
@@ -170,6 +171,7 @@ public class PaintBall_BulletScript : Photon.MonoBehaviour
 	                            if (bot)
 	                            {
 	                                bot.shooter = myPlayer.gameObject;
+	                                bot.photonView.RPC("BotShooter", bot.photonView.owner, myPlayer.gameObject);
 	                                bot.photonView.RPC("RecordHit", bot.photonView.owner, m_owner);
 	                                bot.GetComponent<BotEnemyAIScript>().Target = myPlayer.transform;
 	                            }

@@ -22,7 +22,7 @@ public class PlayerSpineNetworkScript : Photon.MonoBehaviour {
 		} else {
 			
 			//Doing the Lerp
-			transform.rotation = Quaternion.Lerp(transform.rotation, spineRealRotation, 0.1f);
+			transform.localRotation = Quaternion.Lerp(transform.localRotation, spineRealRotation, 0.1f);
 		}
 		
 	}
@@ -30,7 +30,6 @@ public class PlayerSpineNetworkScript : Photon.MonoBehaviour {
 	void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info) {
 		
 		if(stream.isWriting) {
-			// Writes local rotation but the reader applies it to world rotation.
 			stream.SendNext(transform.localRotation);
 		}
 		

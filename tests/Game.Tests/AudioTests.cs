@@ -52,15 +52,16 @@ public class AudioTests : Scene
         source.clip = Clip("engine", 5f);
         source.loop = true;
         source.volume = 0.8f;
+        source.pitch = 0.9f;
         var fade = source.gameObject.AddComponent<FadeInOut>();
-        EngineHost.Frame();
-        Assert.Equal(0f, source.volume);
+        Frames(5);
+        Assert.Equal(new[] { 0f, 0.9f }, new[] { source.volume, source.pitch });
 
         fade.FadeSoundIn();
-        fade.SetModifiedPitch(0.5f);
+        fade.SetModifiedPitch(0.2f);
         Frames(30);
         Assert.True(source.isPlaying && source.volume >= 0.8f);
-        Assert.Equal(1.5f, source.pitch, 1);
+        Assert.Equal(1.1f, source.pitch, 4);
 
         fade.FadeSoundOut();
         Frames(30);

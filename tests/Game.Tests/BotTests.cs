@@ -157,6 +157,32 @@ public class BotTests : Scene, IDisposable
     }
 
     [Fact]
+    public void APlayerOnAnotherClientKillsABotWithABodyHitAHeadshotOrAGrenade()
+    {
+        Match("Custom Map 3");
+        BotEnemyAIScript x = bots[0], y = bots[1];
+        GameObject bobs = Join(Near(5, 0));
+        PhotonPlayer bob = bobs.GetPhotonView().owner;
+        BotEnemyAIScript theirs = Of<BotEnemyAIScript>(PhotonCloud.Instantiate(bob, "Agent", Near(0, 10), Quaternion.identity).transform);
+        MatchTests.Seconds(1.1f);
+        Stand(theirs.gameObject, Near(0, 10));
+        Shoot(me, theirs);   // a hit on a bot of another client's names its shooter there first
+        Assert.Equal(new object[] { "BotShooter", me, "RecordHit" }, PhotonCloud.Sent.Where(m => m.viewID == theirs.photonView.viewID && m.toPlayer == bob).SelectMany(m => m.name == "BotShooter" ? new[] { m.name, m.args[0] } : new object[] { m.name }));
+        // Bob's client does the same for the bots here; a bot hit x before him.
+        Of<BotHealthSetup>(x).shooter = y.gameObject;
+        void FromBob(BotEnemyAIScript bot, string rpc) { PhotonCloud.RPC(bob, bot.photonView, "BotShooter", bobs); PhotonCloud.RPC(bob, bot.photonView, rpc, bob); MatchTests.Seconds(1.1f); }
+        for (int i = 0; i < 7; i++) FromBob(x, "RecordHit");
+        FromBob(y, "KillHeadShotPlayer");
+        FromBob(x, "DiePlayer");
+        Assert.Equal(new[] { 3, 40 }, new[] { PlayerManager.GetKillCount(bob), PlayerManager.GetPlayerPoints(bob) });
+        Assert.Equal(new[] { "0 2 0", "0 1 0" }, new[] { Stats(x.name), Stats(y.name) });
+        Assert.Equal(new[] { "Bob killed " + x.name, "Bob killed " + y.name }, Object.FindObjectOfType<GameStatisticsHandler>()
+            .statisticsLine_List.Select(l => string.Join(" ", l.GetComponentsInChildren<UILabel>().Select(u => u.text))).Where(l => l.Contains("killed")));
+        Assert.Equal("hud 5", hud.audio.clip.name);
+        Assert.True(x.enabled && y.enabled && x.transform.Find("MaleSoldier").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void KilledBotRespawnsCleanAtASafePointAndIsOnASecondLater()
     {
         Match("Custom Map 3");
@@ -200,6 +226,7 @@ public class BotTests : Scene, IDisposable
         Assert.True(read(new object[] { State.runFor, 8, 2 }).IsPlaying("sprint") && copied.IsPlaying("rifle_reload"));
         PhotonCloud.RPC(bob, copy.photonView, "SwitchTPSGun", 0, true);
         PhotonCloud.RPC(bob, copy.photonView, "SwitchTPSGun", 1, false);
+        Frames(2);
         Assert.True(copy.tpsGuns[0].activeSelf && !copy.tpsGuns[1].activeSelf);
     }
 

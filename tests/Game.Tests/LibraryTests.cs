@@ -177,9 +177,7 @@ public class LibraryTests : Scene
     {
         GameServer server = GameServer.Install();
         var me = server.AddFacebookUser("42", "Ann", "token-42");
-        me.friends.Add(server.AddFacebookUser("43", "Bob", "token-43"));
-        UniShare.Facebook.SignInForTest("42", "token-42");
-        UniShare.Facebook.instance.Authorize();
+        me.friends.Add(server.AddFacebookUser("43", "Bob", "token-43"));   // signed in through the page only, not UniShare
 
         var grid = Make<UIGrid>("FriendsGrid");
         var wrapper = Make<FacebookWrapper>("Facebook");

@@ -86,14 +86,20 @@ public class NetworkTests : Scene
     {
         JoinNewRoom();
         NetworkPrefab<PlayerSpineNetworkScript>("Spine");
-        GameObject mine = PhotonNetwork.Instantiate("Spine", Vector3.zero, Quaternion.Euler(20, 0, 0), 0);
+        GameObject mine = PhotonNetwork.Instantiate("Spine", Vector3.zero, Quaternion.identity, 0);
         GameObject remote = PhotonCloud.Instantiate(PhotonCloud.AddPlayer("Bob"), "Spine", Vector3.zero, Quaternion.identity);
+        foreach (GameObject spine in new[] { mine, remote })   // each under a body turned 90 degrees
+        {
+            spine.transform.parent = Make<Transform>("Body").transform;
+            spine.transform.parent.rotation = Quaternion.Euler(0, 90, 0);
+        }
+        mine.transform.localRotation = Quaternion.Euler(25, 0, 0);
         Frames(10);
-        Assert.Equal(Quaternion.Euler(20, 0, 0), (Quaternion)mine.GetPhotonView().lastSerialized.Single());
+        Assert.Equal(Quaternion.Euler(25, 0, 0), (Quaternion)mine.GetPhotonView().lastSerialized.Single());
 
         PhotonCloud.Serialize(remote.GetPhotonView(), mine.GetPhotonView().lastSerialized);
         Frames(120);
-        Assert.Equal(20f, remote.transform.eulerAngles.x, 1);
+        Assert.Equal(0f, Quaternion.Angle(mine.transform.rotation, remote.transform.rotation), 1);
     }
 
     [Fact]

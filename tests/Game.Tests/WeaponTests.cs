@@ -165,7 +165,7 @@ public class WeaponTests : Scene, IDisposable
         Press(KeyCode.Alpha1);
         Assert.Equal("11 0 1000 100 30/30", Wielded());
         Assert.True(Tps.IsPlaying("pistol_pull_out") && Fps(1).activeInHierarchy && !Fps(2).activeInHierarchy);
-        Assert.Equal(new[] { "0 True", "1 False", "2 False", "3 False" }, PhotonCloud.Sent.Where(m => m.name == "SwitchTPSGun" && m.target == PhotonTargets.All).Select(m => m.args[0] + " " + m.args[1]));
+        Assert.Equal(new[] { "0 True", "1 False", "2 False", "3 False" }, PhotonCloud.Sent.Where(m => m.name == "SwitchTPSGun" && m.target == PhotonTargets.AllBuffered).Select(m => m.args[0] + " " + m.args[1]));
         Press(KeyCode.Alpha3);
         Assert.Equal("33 2 0010 010 5", Wielded());
         // The wheel steps on from 4 to 1 and back from 1 to 4.
@@ -193,6 +193,28 @@ public class WeaponTests : Scene, IDisposable
         Press(KeyCode.Alpha1);
         Assert.Equal("11", Wielded().Substring(0, 2));
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    // This player's body and guns on another client's copy, after the RPCs it got: those sent since it joined, or the room's buffer.
+    string SeenOnACopy(IEnumerable<PhotonCloud.Message> got)
+    {
+        GameObject copy = PhotonCloud.Instantiate(PhotonCloud.AddPlayer("Cy"), "AdvancedPlayer", Vector3.zero, Quaternion.identity);
+        foreach (PhotonCloud.Message m in got.Where(m => m.kind == "RPC" && m.viewID == me.GetPhotonView().viewID).ToList()) PhotonCloud.RPC(Ann, copy.GetPhotonView(), m.name, m.args);
+        return copy.transform.Find("MaleSoldier").gameObject.activeSelf + " " + Shown(copy.GetComponent<GunAnimationSetup>().tpsGuns);
+    }
+
+    [Fact]
+    public void OthersAndLaterJoinersSeeOnlyTheHeldGunAndNoBodyWhileDead()
+    {
+        Armed();
+        Press(KeyCode.Alpha1);
+        Join(5 * Vector3.right);
+        PhotonCloud.RPC(Bob, me.GetPhotonView(), "KillHeadShotPlayer", Bob);
+        MatchTests.Seconds(1);
+        Assert.Equal("False 1000", SeenOnACopy(PhotonCloud.Sent));
+        MatchTests.Seconds(6);
+        string held = "True " + Shown(me.GetComponent<GunAnimationSetup>().tpsGuns);
+        Assert.Equal(new[] { held, held }, new[] { SeenOnACopy(PhotonCloud.Sent), SeenOnACopy(PhotonCloud.Buffered) });
     }
 
     // Cooks the grenade in hand for the seconds (at least a frame), throws it and follows it for 1.5 s; returns it.
