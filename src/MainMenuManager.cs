@@ -1403,7 +1403,7 @@ public class MainMenuManager : MonoBehaviour {
             AssetBundleManager.Unload(url, 1, true);
         }
         yield return StartCoroutine(AssetBundleManager.downloadAssetBundle(url, 2));
-        if (!mapAlreadyLoaded)
+        if (!mapAlreadyLoaded && newRoomSettings != null)
         {
             Messenger.Broadcast("CreatAndJoinEmptyRoom", newRoomSettings, newRoomSettings.m_levelName);
         }
@@ -1418,6 +1418,7 @@ public class MainMenuManager : MonoBehaviour {
         NGUITools.SetActive(controlMenuPanel, false);
         StopCoroutine("LoadCurrentLevel");
         cacheDownloadStarted = false;
+        newRoomSettings = null;   // the download goes on, but no room follows it
     }
 
     string GetCurrentLevelURL(string levelName)

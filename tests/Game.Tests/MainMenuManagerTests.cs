@@ -403,12 +403,12 @@ public class MainMenuManagerTests : Scene, IDisposable
         Assert.Equal(new[] { true, false }, new[] { s.Go("LoadingPanel").activeSelf, s.Go("MainMenuPanel").activeSelf });
         Assert.Equal("factory", s.At<UISprite>("LoadingPanel/ImageFile").spriteName);
         Frames(2);
-        Assert.Equal("16.7 %", s.Label("LoadingPanel/DownloadLabel"));
-        Frames(10);
-        Assert.Equal(new object[] { 1f, "100.0 %" }, new object[] { s.At<UIFilledSprite>("LoadingPanel/LoaderProgress").fillAmount, s.Label("LoadingPanel/DownloadLabel") });
+        Assert.Equal(new object[] { 1f / 6, "16.7 %" }, new object[] { s.At<UIFilledSprite>("LoadingPanel/LoaderProgress").fillAmount, s.Label("LoadingPanel/DownloadLabel") });
 
         Click("CancelDownloading");
         Assert.Equal(new[] { false, true }, new[] { s.Go("LoadingPanel").activeSelf, s.Go("MainMenuPanel").activeSelf });
+        Frames(10);
+        Assert.Null(PhotonNetwork.room);   // the download went on, but no room follows a cancel
         s.manager.SendMessage("FakeRoomClick", "factoryDAY");
         Frames(10);
         Assert.False(s.Go("LoadingPanel").activeSelf);
