@@ -20,9 +20,6 @@ public class GameStatisticsHandler : MonoBehaviour
 	GameObject statisticsLine_GO;
 	GameObject newLine;
 
-    string sender = string.Empty;
-    string message = string.Empty;
-    string target = string.Empty;
 
 	float timeSinceLevelLoad;
 	float newLineCreateTime;
@@ -50,10 +47,6 @@ public class GameStatisticsHandler : MonoBehaviour
     /// </summary>
     internal void UpdateGameStatistics(string sender, string message, string target)
     {
-        this.sender = sender;
-        this.message = message;
-        this.target = target;
-
         StartCoroutine(SetupNewLine(sender, message, target));
     }
 
