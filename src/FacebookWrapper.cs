@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using LitJson;
-using UniShare;
 
 public class FacebookWrapper : MonoBehaviour 
 {
