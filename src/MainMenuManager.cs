@@ -1372,6 +1372,7 @@ public class MainMenuManager : MonoBehaviour {
         PlayerManager.SetPlayerColour(PhotonNetwork.player, PlayerStatistics.instance.RGBToHex(PlayerStatistics.instance.paintballColor));
         if (Application.isWebPlayer)
         {
+            ReadyRoomScript.newLevelToLoad = _name[1];
             if (AssetBundleManager.CheckBundleCacheStatus(GetCurrentLevelURL(_name[1])))
             {
                 Debug.Log("Already Downloaded Load From Memory");
@@ -1406,6 +1407,11 @@ public class MainMenuManager : MonoBehaviour {
         if (!mapAlreadyLoaded && newRoomSettings != null)
         {
             Messenger.Broadcast("CreatAndJoinEmptyRoom", newRoomSettings, newRoomSettings.m_levelName);
+        }
+        if (mapAlreadyLoaded)
+        {
+            // GameManagerScript.OnJoinedRoom loads the ready room, or the level of a match in progress.
+            PhotonNetwork.JoinRoom(serverName);
         }
     }
 

@@ -205,6 +205,22 @@ public class MainMenuManagerTests : Scene, IDisposable
             PhotonNetwork.room.customProperties["GameState"], PhotonNetwork.room.customProperties["RoomLevelName"], Application.loadedLevelName });
     }
 
+    [Theory]
+    [InlineData(NetRoomState.GameStartCountdown, "ReadyRoom")]
+    [InlineData(NetRoomState.InMatch, "factory2_DAY")]
+    public void WebPlayerJoinOfAListedRoomJoinsItAfterTheDownload(NetRoomState state, string level)
+    {
+        EngineHost.Platform = RuntimePlatform.WindowsWebPlayer;
+        EngineHost.RegisterLevel("ReadyRoom");
+        EngineHost.RegisterLevel("factory2_DAY");
+        PhotonCloud.CreateRoom("plant", new ExitGames.Client.Photon.Hashtable { { "LevelName", "factory2_DAY" }, { "GameState", (int)state } }, new[] { "LevelName", "GameState" }, 8, "Oz");
+        TryDemo();
+        s.manager.SendMessage("JoinButtonClick", new[] { "plant", "factory2_DAY" });
+        Frames(30);
+        Assert.Equal(new object[] { "plant", level }, new object[] { PhotonNetwork.room?.name, Application.loadedLevelName });
+        Assert.Single(s.server.Requests, r => r.url == Factory);
+    }
+
     [Fact]
     public void RegisterLoginAndTryDemoAreTracked()
     {
