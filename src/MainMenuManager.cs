@@ -1408,7 +1408,7 @@ public class MainMenuManager : MonoBehaviour {
         {
             Messenger.Broadcast("CreatAndJoinEmptyRoom", newRoomSettings, newRoomSettings.m_levelName);
         }
-        if (mapAlreadyLoaded)
+        if (mapAlreadyLoaded && (cacheDownloadStarted || !redownload))
         {
             // GameManagerScript.OnJoinedRoom loads the ready room, or the level of a match in progress.
             PhotonNetwork.JoinRoom(serverName);

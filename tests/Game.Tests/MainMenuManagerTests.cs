@@ -208,7 +208,8 @@ public class MainMenuManagerTests : Scene, IDisposable
     [Theory]
     [InlineData(NetRoomState.GameStartCountdown, "ReadyRoom")]
     [InlineData(NetRoomState.InMatch, "factory2_DAY")]
-    public void WebPlayerJoinOfAListedRoomJoinsItAfterTheDownload(NetRoomState state, string level)
+    [InlineData(NetRoomState.GameStartCountdown, "LoginMenu", true)]
+    public void WebPlayerJoinOfAListedRoomJoinsItAfterTheDownload(NetRoomState state, string level, bool cancel = false)
     {
         EngineHost.Platform = RuntimePlatform.WindowsWebPlayer;
         EngineHost.RegisterLevel("ReadyRoom");
@@ -216,8 +217,10 @@ public class MainMenuManagerTests : Scene, IDisposable
         PhotonCloud.CreateRoom("plant", new ExitGames.Client.Photon.Hashtable { { "LevelName", "factory2_DAY" }, { "GameState", (int)state } }, new[] { "LevelName", "GameState" }, 8, "Oz");
         TryDemo();
         s.manager.SendMessage("JoinButtonClick", new[] { "plant", "factory2_DAY" });
-        Frames(30);
-        Assert.Equal(new object[] { "plant", level }, new object[] { PhotonNetwork.room?.name, Application.loadedLevelName });
+        Frames(2);
+        if (cancel) Click("CancelDownloading");
+        Frames(28);
+        Assert.Equal(new object[] { cancel ? null : "plant", level }, new object[] { PhotonNetwork.room?.name, Application.loadedLevelName });
         Assert.Single(s.server.Requests, r => r.url == Factory);
     }
 
