@@ -117,7 +117,7 @@ public class BotTests : Scene, IDisposable
         Shoot(bob, bot);
         Frames(5);
         Assert.True(gun.BotShoot && Of<NavMeshAgent>(bot).velocity == Vector3.zero && body.tpsPlayerState == State.idle);
-        Assert.InRange(Vector3.Angle(bot.transform.forward, Vector3.back), 0, 1);
+        Assert.InRange(Vector3.Angle(bot.transform.forward, bob.transform.position - bot.transform.position), 0, 1);
         Assert.True(gun.rifleBullets == 200 && body.AnimWithGunIndex == 8 && body.transform.Find("MaleSoldier").animation.IsPlaying("rifle_reload"));
         MatchTests.Seconds(1);
         Assert.All(Gaps(bot), g => Assert.InRange(g, 0.149f, 0.171f));
