@@ -163,6 +163,7 @@ public class BotTests : Scene, IDisposable
         BotEnemyAIScript x = bots[0], y = bots[1];
         GameObject bobs = Join(Near(5, 0));
         PhotonPlayer bob = bobs.GetPhotonView().owner;
+        PhotonCloud.SetProperties(Ann, new ExitGames.Client.Photon.Hashtable { { "GodMode", true } }); // bots respawned near Ann leave her be
         BotEnemyAIScript theirs = Of<BotEnemyAIScript>(PhotonCloud.Instantiate(bob, "Agent", Near(0, 10), Quaternion.identity).transform);
         MatchTests.Seconds(1.1f);
         Stand(theirs.gameObject, Near(0, 10));
