@@ -79,6 +79,7 @@ public class KongregateScript : MonoBehaviour
 	{
 		if(id.Equals("0"))
 		{
+			kongregateStatus = Kongregate.notLoggedIn;
 			kongregateUserName = null;
 			kongregateUserID = null;
 		}

@@ -171,11 +171,12 @@ public class LoginMenuHUD : MonoBehaviour
     IEnumerator LoginCheck(string password)
     {
         loaderPanel.SetActive(true);
-        userNameInput.value = WWW.EscapeURL(userNameInput.value);
-        password = WWW.EscapeURL(password);
-        string url = serverUrl + "webplayer/Login.php?name=" + userNameInput.value + "&password=" + password;
-        Debug.Log("link hit : " + serverUrl + "webplayer/Login.php?name=" + userNameInput.value);
-        WWW w = new WWW(url);
+        WWWForm form = new WWWForm();
+        form.AddField("name", userNameInput.value);
+        form.AddField("password", password);
+        string url = serverUrl + "webplayer/Login.php";
+        Debug.Log("link hit : " + url + " name=" + userNameInput.value);
+        WWW w = new WWW(url, form);
         yield return w;
 		if (w.error != null)
 		{
@@ -246,14 +247,21 @@ public class LoginMenuHUD : MonoBehaviour
 			
 		yield return w;
 		string userID = w.text;
-        int id = int.Parse(userID);
+        int id;
+        if (w.error != null || !int.TryParse(userID, out id))
+        {
+            loaderPanel.SetActive(false);
+            wrongUserNameLabel.text = "Problem connecting...";
+            StartCoroutine(PlayFadeInOutAnim(wrongUserNameLabel.gameObject));
+            yield break;
+        }
         gameAnalyticsScript.SetUserCustomID("pb:" + id.ToString());
         gameAnalyticsScript.SetLoginPlatformEvent("PB");
 
         PhotonNetwork.player.name = userNameInput.value;
         PlayerPrefs.SetString("LoginRemember", "true");
         PlayerPrefs.SetString("Username", userNameInput.value);
-        PlayerPrefs.SetString("Pasword", passInput.value);
+        PlayerPrefs.SetString("Pasword", string.Empty);
 
         yield return StartCoroutine(PlayerStatistics.instance.LoggedIn(id));
 
@@ -494,7 +502,8 @@ public class LoginMenuHUD : MonoBehaviour
                 errorPopupPanel.transform.Find("Label").GetComponent<UILabel>().text = "Registration Successful !!!\n\nPlease Wait...\n\nLogging In..";
                 errorPopupPanel.transform.Find("OK").gameObject.SetActive(false);
                 userNameInput.value = pb_username;
-                StartCoroutine(LoginCheck(pb_password));
+                yield return StartCoroutine(LoginCheck(pb_password));
+                CloseErrorPopup();
             }
         }
     }

@@ -670,6 +670,7 @@ public class MainMenuManager : MonoBehaviour {
 
         yield return www;
         Debug.Log(www.text);
+        ShowRegisterPopupError(www.error != null ? "Register Failed" : www.text.Contains("ERROR") ? www.text.Substring(8) : www.text);
     }
 
     void ShowRegisterPopupError(string text)
@@ -723,13 +724,12 @@ public class MainMenuManager : MonoBehaviour {
     IEnumerator LoginCheck(string password)
     {
         StartLoader();
-        usernameInput.value = WWW.EscapeURL(usernameInput.value);
-        password = WWW.EscapeURL(password);
-        string url = "http://arena-site.example/webplayer/Login.php?name=" + 
-            usernameInput.value + "&password=" + 
-            password;
+        WWWForm form = new WWWForm();
+        form.AddField("name", usernameInput.value);
+        form.AddField("password", password);
+        string url = "http://arena-site.example/webplayer/Login.php";
         Debug.Log("link hit" + " : " + usernameInput.value);
-        WWW w = new WWW(url);
+        WWW w = new WWW(url, form);
 
         yield return w;
 
@@ -807,7 +807,14 @@ public class MainMenuManager : MonoBehaviour {
         yield return w;
 
         userID = w.text;
-        int id = int.Parse(userID);
+        int id;
+        if (w.error != null || !int.TryParse(userID, out id))
+        {
+            DestroyLoader();
+            usernameWarning.GetComponent<UILabel>().text = "Problem connecting...";
+            StartCoroutine(PlayFadeInOutAnim(usernameWarning));
+            yield break;
+        }
 
         gameAnalyticsScript.SetUserCustomID("pb:" + id);
         gameAnalyticsScript.SetLoginPlatformEvent("PB");
@@ -819,7 +826,7 @@ public class MainMenuManager : MonoBehaviour {
         {
             PlayerPrefs.SetString("LoginRemember", "true");
             PlayerPrefs.SetString("Username", usernameInput.text);
-            PlayerPrefs.SetString("Pasword", passwordInput.text);
+            PlayerPrefs.SetString("Pasword", string.Empty);
         }
 
         yield return StartCoroutine(PlayerStatistics.instance.LoggedIn(id));

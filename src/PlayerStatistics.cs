@@ -190,7 +190,7 @@ public class PlayerStatistics : MonoBehaviour
 		yield return w;
 		
 		if (w.error != null) 
-		{	Debug.Log(w.error);}
+		{	Debug.Log(w.error); yield break;}
 		
 		switch (l_columnName)
 		{
@@ -224,7 +224,7 @@ public class PlayerStatistics : MonoBehaviour
 			break;
 		case "Deaths":
 			deaths = int.Parse(w.text);
-			kDRatio = (float)kills/(float)deaths;
+			kDRatio = deaths == 0 ? kills : (float)kills/(float)deaths;
 			break;
 		default:
 			Debug.Log("NO Column Match,Invalid entry");

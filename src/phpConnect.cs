@@ -18,14 +18,15 @@ public class phpConnect : MonoBehaviour {
 		// The POST sends the name and password fields as form data.
 		WWW w = new WWW(url,form);
 		yield return w;
-		Result = w.text;
+		Result = w.error ?? w.text;
+		w.Dispose();
 	}
 	
 	void OnGUI()
 	{
 		GUILayout.BeginVertical();
 		name = GUILayout.TextField(name);
-		password = GUILayout.TextField(password);
+		password = GUILayout.PasswordField(password, '*');
 		if (GUILayout.Button("Login"))
 			StartCoroutine("action");
 		GUILayout.EndVertical();

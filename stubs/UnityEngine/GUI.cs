@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public static class GUI
     {
-        /// <summary>Not Unity API: what the last OnGUI pass drew, as "Label: text", "TextField: text", "Button: caption".</summary>
+        /// <summary>Not Unity API: what the last OnGUI pass drew, as "Label: text", "TextField: text", "PasswordField: ***", "Button: caption".</summary>
         public static readonly List<string> Shown = new List<string>();
         static readonly List<string> s_drawing = new List<string>();
         static readonly Dictionary<int, string> s_typed = new Dictionary<int, string>();
@@ -23,12 +23,14 @@ namespace UnityEngine
         internal static void Reset() { Shown.Clear(); s_drawing.Clear(); s_typed.Clear(); s_clicks.Clear(); s_field = 0; }
 
         internal static void Label(string text) { s_drawing.Add("Label: " + text); }
-        internal static string TextField(string text)
+        internal static string TextField(string text) { return Field(text, null); }
+        internal static string PasswordField(string text, char mask) { return Field(text, mask); }
+        static string Field(string text, char? mask)
         {
             string typed;
             if (s_typed.TryGetValue(s_field, out typed)) { s_typed.Remove(s_field); text = typed; }
             s_field++;
-            s_drawing.Add("TextField: " + text);
+            s_drawing.Add(mask == null ? "TextField: " + text : "PasswordField: " + new string(mask.Value, text.Length));
             return text;
         }
         internal static bool Button(string caption)
@@ -46,6 +48,7 @@ namespace UnityEngine
         public static void EndHorizontal() { }
         public static void Label(string text) { GUI.Label(text); }
         public static string TextField(string text) { return GUI.TextField(text); }
+        public static string PasswordField(string password, char maskChar) { return GUI.PasswordField(password, maskChar); }
         public static bool Button(string text) { return GUI.Button(text); }
     }
 }

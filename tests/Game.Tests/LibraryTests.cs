@@ -294,6 +294,8 @@ public class KongregateTests : Scene
         {
             go.SendMessage("SetMyURL", url);
             Assert.Equal("getQueryStringParameterByName(kongregate_user_id," + url + ")", EngineHost.ExternalCalls.Last());
+            go.SendMessage("SetKongregateUserID", "0");
+            Assert.Equal(KongregateScript.Kongregate.notLoggedIn, KongregateScript.kongregateStatus);
             go.SendMessage("SetKongregateUserID", "77");
             Assert.Equal("getQueryStringParameterByName(kongregate_username," + url + ")", EngineHost.ExternalCalls.Last());
             go.SendMessage("SetKongregateUserName", "ann");

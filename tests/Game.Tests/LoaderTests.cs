@@ -85,6 +85,7 @@ public class LoaderTests : Scene
         GUI.Click("Login");
         Frames(3);
         Assert.Contains("Label: Incorrect Password", GUI.Shown);
+        Assert.Contains("PasswordField: *****", GUI.Shown);
         Assert.Equal("POST", server.Requests.Last().method);
 
         GUI.Type(1, "secret");

@@ -57,19 +57,26 @@ public class LoginTests : Scene
         scene.LogIn("bob", "secret");
         Assert.Equal("Username incorrect. Attempts left: 9", scene.Text("LoginMenuPanel/" + Basic + "BG_SpriteWithLabels/UsernameIncorrect"));
         Assert.True(scene.login.gameObject.activeSelf);
+
+        EngineHost.Web = r => r.path.EndsWith("getid.php") ? WebReply.Fail("503 Service Unavailable") : scene.server.Handle(r);
+        scene.LogIn("ann", "secret");
+        Assert.Equal("Problem connecting...", scene.Text("LoginMenuPanel/" + Basic + "BG_SpriteWithLabels/UsernameIncorrect"));
+        Assert.False(scene.Go("LoaderPanel").activeSelf);
     }
 
     [Fact]
     public void SuccessfulLoginIsRememberedForTheNextMenu()
     {
-        MenuScene.Build(s => s.server.AddAccount("ann", "secret")).LogIn("ann", "secret");
-        Assert.Equal(new[] { "ann", "secret", "true" }, new[] { "Username", "Pasword", "LoginRemember" }.Select(k => PlayerPrefs.GetString(k)));
+        MenuScene scene = MenuScene.Build(s => s.server.AddAccount("ann lee", "se&cret")).LogIn("ann lee", "se&cret");
+        Assert.Equal(new[] { "ann lee", "", "true" }, new[] { "Username", "Pasword", "LoginRemember" }.Select(k => PlayerPrefs.GetString(k)));
+        Assert.Equal("ann lee", PhotonNetwork.player.name);
+        Assert.DoesNotContain(scene.server.Requests, r => r.url.Contains("cret"));
         HUDScript.PlayerLoggedIn = false;
 
         MenuScene next = MenuScene.Build();
         next.Frames(3);
-        Assert.Equal("ann", next.Input(Basic + "Name_Input/UsernameInput").value);
-        Assert.Equal("secret", next.Input(Basic + "Pass_Input/PassInput").value);
+        Assert.Equal("ann lee", next.Input(Basic + "Name_Input/UsernameInput").value);
+        Assert.Equal("", next.Input(Basic + "Pass_Input/PassInput").value);
     }
 
     static void FillRegister(MenuScene scene, string name, string email, string captcha)
@@ -102,6 +109,7 @@ public class LoginTests : Scene
         Assert.NotNull(scene.server.FindAccount("ann"));
         Assert.True(scene.mainMenu.gameObject.activeSelf);
         Assert.Equal("ann", PhotonNetwork.player.name);
+        Assert.False(scene.Go("LoginMenuPanel/CenterAnchor/PopupPanel").activeSelf);
         HUDScript.PlayerLoggedIn = false;
         MainMenuHUD.customMapsList = null;
     }
@@ -200,6 +208,10 @@ public class LoginTests : Scene
         Assert.Equal(0.5f, stats.currentLevelPercentage, 3);
         Assert.Equal("1A2B3C", stats.RGBToHex(stats.paintballColor));
         Assert.Equal("5", ann.profile["current_level"]);
+        ann.profile["Deaths"] = "0";
+        stats.StartCoroutine(stats.GetOrReloadData("Deaths"));
+        Frames(5);
+        Assert.Equal(9f, stats.kDRatio);
 
         stats.StartCoroutine(stats.SendData("motto", "Splat!", true));
         Frames(10);

@@ -84,15 +84,18 @@ public class MainMenuManagerTests : Scene, IDisposable
     [Fact]
     public void SuccessfulLoginIsRememberedAndFillsTheInputsOnTheNextOpening()
     {
-        s.server.AddAccount("ann", "secret");
+        s.server.AddAccount("ann lee", "se&cret");
         Frames(2);
-        LogIn("ann", "secret");
-        Assert.Equal(new[] { "ann", "secret", "true" }, new[] { "Username", "Pasword", "LoginRemember" }.Select(k => PlayerPrefs.GetString(k)));
+        LogIn("ann lee", "wrong");
+        Assert.Equal("ann lee", s.Field(User).value);
+        LogIn("ann lee", "se&cret");
+        Assert.Equal(new[] { "ann lee", "", "true" }, new[] { "Username", "Pasword", "LoginRemember" }.Select(k => PlayerPrefs.GetString(k)));
         Assert.Equal("", s.Field(User).value);
+        Assert.DoesNotContain(s.server.Requests, r => r.url.Contains("cret"));
 
         s.manager.SendMessage("LogOutClick");
         Frames(2);
-        Assert.Equal(new[] { "ann", "secret" }, new[] { s.Field(User).value, s.Field(Pass).value });
+        Assert.Equal(new[] { "ann lee", "" }, new[] { s.Field(User).value, s.Field(Pass).value });
         Assert.True(s.Go("LoginMenuPanel").activeSelf);
     }
 
@@ -114,6 +117,7 @@ public class MainMenuManagerTests : Scene, IDisposable
         Account cy = s.server.FindAccount("cy");
         Assert.Equal(new[] { "pw", "cy@example.com", "Cy Young" }, new[] { cy.password, cy.email, cy.fullName });
         Assert.Contains("Registration successful: welcome cy", EngineHost.Logs);
+        Assert.Equal("Registration successful: welcome cy", s.Label("LoginMenuPanel/RegisterPanel/RegisterPopupPanel/Label"));
     }
 
     [Fact]
