@@ -64,7 +64,8 @@ public class BotEnemyAIScript : Photon.MonoBehaviour
         navMeshAgent = GetComponent<NavMeshAgent>();
         botEnemyMovementSetup = GetComponent<BotEnemyMovementSetup>();
 
-        targets = new List<GameObject>();
+        if (targets == null) targets = new List<GameObject>();
+        targets.RemoveAll(t => t == null);
 
         //-------------If don't assign any value by this script-Value assign it---------------------
         farRunLimit = Random.Range(25, 30);
@@ -80,7 +81,8 @@ public class BotEnemyAIScript : Photon.MonoBehaviour
         Invoke("SwitchTarget", Random.Range(3, 7));
     }
 
-    void OnDestory(){
+    void OnDestroy(){
+        if (PhotonNetwork.isMasterClient)
         RoomManager.Set_FakeRoomBotCount(RoomManager.Get_FakeRoomBotCount(PhotonNetwork.room) - 1);
     }
     void Start()

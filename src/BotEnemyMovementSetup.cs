@@ -53,7 +53,7 @@ public class BotEnemyMovementSetup : Photon.MonoBehaviour
 
 		//Initialize position
 		this.transform.position=Respawn.GetSafeRespawnPoint(this.GetComponent<PlayerCategory>());
-		this.transform.position = new Vector3(UnityEngine.Random.Range(-5,5),0,UnityEngine.Random.Range(-5,5));
+		this.transform.position += new Vector3(UnityEngine.Random.Range(-5,5),0,UnityEngine.Random.Range(-5,5));
 	}
 
 

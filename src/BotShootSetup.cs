@@ -67,8 +67,7 @@ public class BotShootSetup : Photon.MonoBehaviour
                     else if (pistolBullets <= 0)
                     {
                         botEnemeyMovementSetup.AnimWithGunIndex = 7;
-                        // The refill is 200 rounds, not the pistol's default of 30.
-                        pistolBullets = 200;
+                        pistolBullets = 30;
                     }
                 }
                 else if (botEnemeyMovementSetup.GunIndex == 2)

@@ -59,6 +59,13 @@ public class BotTests : Scene, IDisposable
         Assert.All(names, n => Assert.Equal("0 0 0", Stats(n)));
         Assert.Equal(names, PhotonCloud.Buffered.Where(m => m.name == "RenameBot" && m.target == PhotonTargets.AllBuffered).Select(m => (string)m.args[0]).OrderBy(n => n));
         Assert.Equal(bots.Length, PhotonCloud.Sent.Count(m => m.name == "SwitchTPSGun" && m.target == PhotonTargets.All && (bool)m.args[1]));
+        // A bot spawned later keeps the others as targets; a bot that goes leaves the room's count.
+        PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "BotCount", bots.Length } });
+        PhotonNetwork.Instantiate("Agent", Vector3.zero, Quaternion.identity, 0);
+        PhotonNetwork.Destroy(bots[0].gameObject);
+        MatchTests.Seconds(1.1f);
+        Assert.Equal(bots.Length, BotEnemyAIScript.targets.Count(t => t != null));
+        Assert.Equal(bots.Length - 1, RoomManager.Get_FakeRoomBotCount(PhotonNetwork.room));
     }
 
     [Fact]

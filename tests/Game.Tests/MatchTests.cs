@@ -52,6 +52,7 @@ public class MatchTests : Scene, IDisposable
         string[] names = UnityEngine.Object.FindObjectsOfType<BotEnemyAIScript>().Select(b => b.name).Distinct().ToArray();
         Assert.Equal(bots, names.Length);
         Assert.Subset(new HashSet<string>(MatchKit.BotNames.Split('\n')), new HashSet<string>(names));
+        Assert.All(UnityEngine.Object.FindObjectsOfType<BotEnemyAIScript>(), b => Assert.Contains(UnityEngine.Object.FindObjectsOfType<Respawn>(), r => Vector3.Distance(r.transform.position, b.transform.position) < 7.1f));
         Assert.Contains("GameMode:" + mode, GA_Queue.Items.Select(i => (string)i.Parameters["event_id"]));
         Seconds(3);
         OrthoSmoothFollow minimap = UnityEngine.Object.FindObjectOfType<OrthoSmoothFollow>();
