@@ -3,11 +3,7 @@ using UnityEngine;
 public class DistanceChecker : MonoBehaviour {
 	
 	public Transform castFrom;
-	/// <summary>
-	/// The field initialiser runs at construction, so the ray is fixed once and never updated from
-	/// the mouse.
-	/// </summary>
-	public Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+	public Ray ray;
 	public RaycastHit hit;
 	Vector3 forward;
 	public vp_FPController controller;
@@ -21,7 +17,7 @@ public class DistanceChecker : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		
+		ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		if(Physics.Raycast(ray, out hit, 100) ) 
 		{
 			Debug.Log("We hit it");

@@ -41,7 +41,7 @@ public class GameAnalyticsSetup : MonoBehaviour {
 		try {
 			// Expects the game key, secret key and data API key on the first three lines, in that
 			// order; extra lines are ignored.
-			string[] keysArray = ga_ProductionFile.text.Split(new char[] { '\n' });
+			string[] keysArray = ga_ProductionFile.text.Replace("\r", "").Split(new char[] { '\n' });
 			
 			for (int i = 0; i < keysArray.Length; i++) {
 				if (i == 0) {

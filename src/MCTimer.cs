@@ -69,9 +69,9 @@ public class MCTimer
 
 	public void Restart()
 	{
-        // Only the real-time base is reset. m_timer is not refilled, so Run() without real time
-        // stays complete.
+        // Resets the real-time base and refills the game-time countdown.
         m_initTime = Time.realtimeSinceStartup;
+        m_timer = m_time;
 	}
 
 	public bool Run()

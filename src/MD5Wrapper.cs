@@ -14,6 +14,7 @@ public static class MD5Wrapper
     byte[] bytes = ue.GetBytes(strToEncrypt);
     var md5 = new MD5CryptoServiceProvider();
     byte[] hashBytes = md5.ComputeHash(bytes);
+    md5.Clear();
     string hashString = string.Empty;
     for (int i = 0; i < hashBytes.Length; i++)
     {

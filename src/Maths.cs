@@ -311,10 +311,10 @@ public static class Maths
 
 		// Dont consider rolled camera
 
-		Vector3 p = new Vector3(0, Mathf.Cos(0.0174532925f * Camera.main.fieldOfView), Mathf.Sin(0.0174532925f * Camera.main.fieldOfView));
+		Vector3 p = new Vector3(0, Mathf.Tan(0.0174532925f * Camera.main.fieldOfView * 0.5f), 1);
 		Debug.Log(Vector3.Angle(p, Vector3.forward));
 
-		rect.y = camTrans.position.y + p.y * Mathf.Abs(d);
+		rect.y = camTrans.position.y - p.y * Mathf.Abs(d);
 
 		rect.height = p.y * Mathf.Abs(d) * 2;
 

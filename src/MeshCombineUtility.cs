@@ -104,8 +104,8 @@ public class MeshCombineUtility
             if (combine.mesh)
             {
                 Matrix4x4 invTranspose = combine.transform;
-                // Normals and tangents use the inverse transpose so they stay perpendicular to
-                // surfaces under non-uniform scale; MultiplyVector ignores translation.
+                // Normals use the inverse transpose so they stay perpendicular to surfaces under
+                // non-uniform scale; MultiplyVector ignores translation.
                 invTranspose = invTranspose.inverse.transpose;
                 CopyNormal(combine.mesh.vertexCount, combine.mesh.normals, normals, ref index, invTranspose);
             }
@@ -116,9 +116,8 @@ public class MeshCombineUtility
         {
             if (combine.mesh)
             {
-                Matrix4x4 invTranspose = combine.transform;
-                invTranspose = invTranspose.inverse.transpose;
-                CopyTangents(combine.mesh.vertexCount, combine.mesh.tangents, tangents, ref index, invTranspose);
+                // Tangents lie in the surface, so they take the transform itself.
+                CopyTangents(combine.mesh.vertexCount, combine.mesh.tangents, tangents, ref index, combine.transform);
             }
         }
 

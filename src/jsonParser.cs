@@ -22,8 +22,8 @@ public class jsonParser : UnityEngine.MonoBehaviour {
 
     /// <summary>
     /// Returns the token right after the first token whose value equals propertyName, whether that
-    /// token is a key or a value. The result is empty if there is no match, and a non-string value
-    /// throws on the cast.
+    /// token is a key or a value. The result is empty if there is no match; a number or boolean
+    /// comes back as its text.
     /// </summary>
     private string GetValue(string json, string propertyName)
     {
@@ -36,11 +36,11 @@ public class jsonParser : UnityEngine.MonoBehaviour {
             // found is 1 only on the read after the match, so this takes the very next token.
             if (found == 1)
             {
-                Value = (string)reader.Value;
+                Value = System.Convert.ToString(reader.Value);
                 break;
             }
 
-            if ((string)reader.Value == propertyName)
+            if (reader.Value as string == propertyName)
                 found++;
         }
 

@@ -142,7 +142,7 @@ public class LibraryTests : Scene
         go.SetActive(false);
         var ga = go.AddComponent<GameAnalyticsSetup>();
         ga.production_Mode = true;
-        Set(ga, "ga_ProductionFile", new TextAsset("game-key\nsecret-key\ndata-key"));
+        Set(ga, "ga_ProductionFile", new TextAsset("game-key\r\nsecret-key\r\ndata-key"));
         go.SetActive(true);
         Call(ga, "SetUserCustomID", "pb:7");
         Call(ga, "SetLoginPlatformEvent", "PB");
@@ -272,6 +272,10 @@ public class LibraryTests : Scene
         Make<DistanceChecker>("Checker");
         Frames(2);
         Assert.Contains("We hit it", EngineHost.Logs);
+        EngineHost.Logs.Clear();
+        Input.mousePosition = Vector3.zero; // the ray follows the mouse to a corner, past the wall
+        Frames(2);
+        Assert.DoesNotContain("We hit it", EngineHost.Logs);
     }
 }
 

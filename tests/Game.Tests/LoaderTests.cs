@@ -70,6 +70,10 @@ public class LoaderTests : Scene
         Make<jsonParser>();
         Frames(3);
         Assert.Contains("ok", EngineHost.Logs);
+        EngineHost.Web = r => WebReply.Text("{\"code\":200,\"live\":true,\"status\":\"up\"}"); // numbers and booleans before the status
+        Make<jsonParser>();
+        Frames(3);
+        Assert.Contains("up", EngineHost.Logs);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -102,6 +103,8 @@ public class MathsTests : Scene
         Assert.Equal(width, rect.width, 3);
         Assert.Equal(3f - width / 2f, rect.x, 3);
         Assert.Equal(2f - height / 2f, rect.y, 3);
+        Rect alternate = Maths.GetViewRectAlternate(); // the same rect, worked out from the field of view
+        Assert.True(new[] { rect.x - alternate.x, rect.y - alternate.y, rect.width - alternate.width, rect.height - alternate.height }.All(e => Mathf.Abs(e) < 1e-3f), alternate.ToString());
         Assert.True(Quaternion.Angle(turned, cam.transform.rotation) < 0.01f, cam.transform.eulerAngles.ToString());
     }
 

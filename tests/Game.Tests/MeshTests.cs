@@ -23,6 +23,7 @@ public class MeshTests : Scene
                              normals = new[] { Vector3.forward, Vector3.forward, Vector3.forward }, triangles = new[] { 0, 1, 2 } };
         var quad = new Mesh { vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 1, 0) },
                               normals = new[] { slant, slant, slant, slant }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+        quad.tangents = Enumerable.Repeat(new Vector4(1, -1, 0, -1), 4).ToArray();
         // The quad is stretched 2x along x, turned 90 degrees about z (x goes to y) and moved up 5.
         Matrix4x4 quadAt = Matrix4x4.TRS(new Vector3(0, 5, 0), Quaternion.Euler(0, 0, 90), new Vector3(2, 1, 1));
 
@@ -45,6 +46,10 @@ public class MeshTests : Scene
         // Normals go through the inverse transpose: (1,1) scaled by 1/2 in x gives (1,2), turned to (-2,1).
         Near(new Vector3(-2, 1, 0).normalized, combined.normals[3]);
         Near(new Vector3(-2, 1, 0).normalized, combined.normals[6]);
+        // Tangents take the transform itself and stay in the surface: (1,-1) stretched to (2,-1), turned to (1,2).
+        Vector4 t = combined.tangents[3];
+        Near(new Vector3(1, 2, 0).normalized, new Vector3(t.x, t.y, t.z));
+        Assert.Equal(-1f, t.w);
     }
 
     [Fact]

@@ -22,6 +22,8 @@ public class TimerTests : Scene
         Assert.Equal(new[] { 0f, 0f, 0.5f, 1f, 1f }, inOut);
         Assert.Equal(0f, timer.time);
         Assert.True(timer.isComplete);
+        timer.Restart();
+        Assert.False(timer.Run(false));
     }
 
     [Fact]
