@@ -1430,8 +1430,11 @@ public class MainMenuManager : MonoBehaviour {
         NGUITools.SetActive(optionsMenuPanel, false);
         NGUITools.SetActive(controlMenuPanel, false);
         StopCoroutine("LoadCurrentLevel");
+        // LoadCurrentLevel was started from an IEnumerator, so stopping it by name does not stop
+        // it; disposing the bundle's WWW ends the download.
+        AssetBundleManager.www.Dispose();
         cacheDownloadStarted = false;
-        newRoomSettings = null;   // the download goes on, but no room follows it
+        newRoomSettings = null;   // no room follows a cancelled download
     }
 
     string GetCurrentLevelURL(string levelName)

@@ -431,11 +431,12 @@ public class MainMenuManagerTests : Scene, IDisposable
         Click("CancelDownloading");
         Assert.Equal(new[] { false, true }, new[] { s.Go("LoadingPanel").activeSelf, s.Go("MainMenuPanel").activeSelf });
         Frames(10);
-        Assert.Null(PhotonNetwork.room);   // the download went on, but no room follows a cancel
-        s.manager.SendMessage("FakeRoomClick", "factoryDAY");
+        Assert.Null(PhotonNetwork.room);
+        Assert.False(AssetBundleManager.CheckBundleLoadStatus(Factory));   // the cancel stopped the download
+        s.manager.SendMessage("FakeRoomClick", "factoryDAY");   // a new click downloads it again, then makes the room
         Frames(10);
-        Assert.False(s.Go("LoadingPanel").activeSelf);
-        Assert.Single(s.server.Requests, r => r.url == Factory);
+        Assert.Equal("Scotla Field", PhotonNetwork.room?.customProperties["RoomLevelName"]);
+        Assert.Equal(2, s.server.Requests.Count(r => r.url == Factory));
         Assert.True(AssetBundleManager.CheckBundleLoadStatus(Factory));
         Assert.Empty(EngineHost.Exceptions);
     }
