@@ -36,9 +36,9 @@ public class CharacterBodyModifier : Photon.MonoBehaviour {
 				transform.localEulerAngles = new Vector3(0, rotationX, rotationZ);
 			}
 		} else {
-			// Remote bodies ease 10% per frame toward the received angles.
+			// Remote bodies ease 10% per frame toward the received angles, the yaw the short way round.
 			rotationZ = Mathf.Lerp(rotationZ, originalRotationZ, 0.1f);
-			rotationX = Mathf.Lerp(rotationX, originalRotationX, 0.1f);
+			rotationX = Mathf.LerpAngle(rotationX, originalRotationX, 0.1f);
 			
 			transform.localEulerAngles = new Vector3(0, rotationX, rotationZ);
 		}

@@ -68,11 +68,11 @@ public class Escape : MonoBehaviour
 
 	void LoadMenu()
 	{
-		PhotonNetwork.LeaveRoom();
 		PhotonNetwork.DestroyPlayerObjects(PhotonNetwork.player);
 		if (PhotonNetwork.isMasterClient) {
 			PhotonNetwork.DestroyAll ();
 		} 
+		PhotonNetwork.LeaveRoom();
 		PhotonNetwork.LoadLevel("StartMenuScene");
 	}
 

@@ -75,7 +75,7 @@ public class PlayerHealthSetup : Photon.MonoBehaviour
     {
         if (!playerUISetup.playerPauseMode && !playerUISetup.PlayerInTimerMode && !playerShootScript.isChatActive)
         {
-            if(controller.collisionFlags == CollisionFlags.Below && playerJumped && !fallDamage)
+            if((controller.collisionFlags & CollisionFlags.Below) != 0 && playerJumped && !fallDamage)
             {
                 audio.clip = playerJumpSounds[UnityEngine.Random.Range(0, playerJumpSounds.Length)];
                 audio.Play();

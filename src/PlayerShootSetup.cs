@@ -262,8 +262,7 @@ public class PlayerShootSetup : Photon.MonoBehaviour {
 						// after the throw clip, so the hand grenade hides once the last is gone.
 						StartCoroutine("ResetGrenade");	
 						
-						// Sends the current grenadeLaunchSpeed only indirectly: receivers use
-						// their own copy of that field, not the sender's value.
+						// The throw sends the launch force, so every client throws it alike.
 						ThrowGrenade();
 						
 						//Decrease Grenade info
@@ -284,9 +283,9 @@ public class PlayerShootSetup : Photon.MonoBehaviour {
 	
 	internal void ThrowGrenade() {
 		if(movementAnimationScript.GunIndex == 3) {
-			photonView.RPC("ThrowGrenadeOnNetwork", PhotonTargets.All, grenade_Spawn_Pos.position, fps_WeaponCamera.transform.forward);		
+			photonView.RPC("ThrowGrenadeOnNetwork", PhotonTargets.All, grenade_Spawn_Pos.position, fps_WeaponCamera.transform.forward * grenadeLaunchSpeed * Time.deltaTime);		
 		} else if(movementAnimationScript.GunIndex == 4) {
-			photonView.RPC("ThrowSmokeGrenadeOnNetwork", PhotonTargets.All, grenade_Spawn_Pos.position, fps_WeaponCamera.transform.forward);
+			photonView.RPC("ThrowSmokeGrenadeOnNetwork", PhotonTargets.All, grenade_Spawn_Pos.position, fps_WeaponCamera.transform.forward * grenadeLaunchSpeed * Time.deltaTime);
 		}
 	}
 
@@ -325,9 +324,8 @@ public class PlayerShootSetup : Photon.MonoBehaviour {
 		
 		tempGrenade.rigidbody.useGravity = true;
 		tempGrenade.rigidbody.isKinematic = false;
-		// Force scales by the receiver's frame time, so the same throw can fly different distances
-		// on clients with different frame rates.
-		tempGrenade.rigidbody.AddForce(direction * grenadeLaunchSpeed * Time.deltaTime * 10000);
+		// direction carries the thrower's launch speed and frame time, the same on every client.
+		tempGrenade.rigidbody.AddForce(direction * 10000);
 		// Random spin per client, so the tumble differs between machines.
 		tempGrenade.rigidbody.AddTorque(new Vector3(Random.Range(-500, 500), Random.Range(-500, 500), Random.Range(-500, 500)));
 	}
@@ -342,7 +340,7 @@ public class PlayerShootSetup : Photon.MonoBehaviour {
 			
 		tempGrenade.rigidbody.useGravity = true;
 		tempGrenade.rigidbody.isKinematic = false;
-		tempGrenade.rigidbody.AddForce(direction * grenadeLaunchSpeed * Time.deltaTime * 10000);
+		tempGrenade.rigidbody.AddForce(direction * 10000);
 		tempGrenade.rigidbody.AddTorque(new Vector3(Random.Range(-500, 500), Random.Range(-500, 500), Random.Range(-500, 500)));
 	}
 	
@@ -452,9 +450,10 @@ public class PlayerShootSetup : Photon.MonoBehaviour {
 	
 	
 	internal void FillPistol() {
-		// Tubes of 0 still pass, and pistol tubes are not decremented here.
 		if(pistolBulletTubes >= 0) {
 			pistolBullets = 30;
+			// A tube is used per pistol fill, as for the rifle.
+			pistolBulletTubes --;
 			
 			if(movementAnimationScript.GunIndex == 1) {
 				PlayerDisplayAmmoInfo(1);	

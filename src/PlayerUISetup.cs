@@ -522,6 +522,7 @@ public class PlayerUISetup : MonoBehaviour
         {
             bulletInfoLabel.gameObject.SetActive(true);
             grenadeInfoLabel.gameObject.SetActive(false);
+            smokeGrenadeInfoLabel.gameObject.SetActive(false);
             // 30 and 200 are fixed magazine sizes in the text. The reload hint appears when the
             // magazine is empty.
             bulletInfoLabel.text = bullets.ToString() + "/30";

@@ -79,9 +79,9 @@ public class Respawn : MonoBehaviour {
 		
 		//if theres a list without <any> score add randomly
 		if(possibleRespawns.Count > 0) {
-			// A random pick among points with no nearby players. Range with floats excludes the
+			// A random pick among points with no nearby players. Range with ints excludes the
 			// maximum, so the index stays in range.
-			return possibleRespawns[(int)Random.Range(0.0f, (float)possibleRespawns.Count)];
+			return possibleRespawns[Random.Range(0, possibleRespawns.Count)];
 		} 
 		//Otherwise sort spawn points based on score
 		else if (lowRiskRespawn.Count > 0) 

@@ -69,6 +69,6 @@ public class SmokeGrenadeEventController : Photon.MonoBehaviour
 	[RPC]
 	void GenerateSmokeOnNetwork(Vector3 position)
 	{
-		GameObject particle = (GameObject)Instantiate(m_particleEffect, transform.position, Quaternion.identity);
+		GameObject particle = (GameObject)Instantiate(m_particleEffect, position, Quaternion.identity);
 	}
 }

@@ -19,7 +19,7 @@ public class chararacterHitReceiver : MonoBehaviour {
 
 	public PhotonPlayer owner
 	{
-		get { return this.m_photonView.owner; }
+		get { return this.m_photonView != null ? this.m_photonView.owner : null; }
 	}
 
 	public float damageModifier

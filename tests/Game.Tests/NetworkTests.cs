@@ -79,6 +79,9 @@ public class NetworkTests : Scene
         Frames(120);
         Assert.Equal(30f, remote.transform.Find("Spine").localEulerAngles.z, 1);
         Assert.Equal(30f, remote.transform.Find("Spine").localEulerAngles.y, 1);
+        PhotonCloud.Serialize(remote.transform.Find("Spine").GetComponent<PhotonView>(), new object[] { 30f, 350f });
+        Frames(1);
+        Assert.Equal(26f, remote.transform.Find("Spine").localEulerAngles.y, 1);   // 40 degrees back through 0, not 320 forward
     }
 
     [Fact]

@@ -143,7 +143,7 @@ public class WeaponTests : Scene, IDisposable
         Press(KeyCode.R);
         Assert.True(Fps(1).animation.IsPlaying("pistol_reload") && me.audio.clip.name == "pistol reload");
         Fps(1).SendMessage("RefillPistol");
-        Assert.Equal("30/30 1111 False", hud.bulletInfoLabel.text + " " + Shown(hud.tubesSprites) + " " + hud.reloadLabel.gameObject.activeSelf);
+        Assert.Equal("30/30 1110 False", hud.bulletInfoLabel.text + " " + Shown(hud.tubesSprites) + " " + hud.reloadLabel.gameObject.activeSelf);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -248,6 +248,13 @@ public class WeaponTests : Scene, IDisposable
         Assert.Equal(3, ToAll("ThrowGrenadeOnNetwork"));
         FromBob("ThrowGrenadeOnNetwork", bob.transform.position, Vector3.back);
         Assert.Same(Bob, All<GrenadeEventController>().Single().m_owner);
+        // A copy that never cooked, at another frame rate, throws this player's last (fully cooked) grenade as hard.
+        object[] thrown = PhotonCloud.Sent.Last(m => m.name == "ThrowGrenadeOnNetwork").args;
+        var before = All<Rigidbody>();
+        Frames(1, 1f / 30);
+        FromBob("ThrowGrenadeOnNetwork", thrown);
+        Frames(1);
+        Assert.Equal(10 * push, All<Rigidbody>().Except(before).Single().velocity.z, 3);
         Assert.DoesNotContain(EngineHost.Logs, l => l.StartsWith("Error"));
         Assert.Empty(EngineHost.Exceptions);
     }
