@@ -30,6 +30,7 @@ public class CustomMapEditor : MonoBehaviour
 					elementList.Add (data ["data"] [i].ToString ());
 				}
 				result (elementList);
+				yield break;
 			}
 		}
 		result (elementList);	
@@ -63,7 +64,7 @@ public class CustomMapEditor : MonoBehaviour
 			Debug.Log(response.text);
 			JsonData data = JsonMapper.ToObject (response.text);
 			int dataCount = 0;
-			if(data ["data"].ToString().Length > 2)
+			if(KeyExists (data, "data") && data ["data"].ToString().Length > 2)
 			{
 				dataCount = data ["data"].Count;
 				if (KeyExists (data, "data")) {
@@ -120,7 +121,7 @@ public class CustomMapEditor : MonoBehaviour
 		}
 		
 		Debug.Log(someString);
-		WWW response = new WWW ("http://game.example/webplayer/post_map.php?name=" + mapName + "&userid=" + PlayerStatistics.instance.playerID + "&bunkers=%5B" + someString.Remove(someString.Length - 1) + "%5D");
+		WWW response = new WWW ("http://game.example/webplayer/post_map.php?name=" + mapName + "&userid=" + PlayerStatistics.instance.playerID + "&bunkers=%5B" + someString.TrimEnd(',') + "%5D");
 		yield return response;
 		Debug.Log (response.text);
 		JsonData data = JsonMapper.ToObject (response.text);

@@ -295,9 +295,10 @@ public class XmlEditor : MonoBehaviour {
         if (File.Exists(filepath))
         {
             xmlDoc.Load(filepath);
-            // Removes elements with this name at any depth, then rewrites the file.
+            // Removes elements with this name at any depth, then rewrites the file. The list is live,
+            // so it is walked from the end.
             XmlNodeList Maps = xmlDoc.GetElementsByTagName(name);
-            for (int i=0; i<Maps.Count; ++i)
+            for (int i=Maps.Count-1; i>=0; --i)
             {
                 Maps[i].ParentNode.RemoveChild(Maps[i]);
             }

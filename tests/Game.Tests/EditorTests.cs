@@ -165,6 +165,10 @@ public class EditorTests : Scene
         editor.SendMessage("CheckIfMapCanBeSaved");
         Frames(3);
         Assert.Equal("Cannot save more than 4 Maps", Get<UILabel>(editor, "notificationText").text);
+        editor.StartCoroutine(CustomMapEditor.SaveCustomMap("Bare", new Vector3[0], new Vector3[0], new string[0], 0, taken => { }));
+        Frames(3);
+        Assert.Equal("[]", server.Requests.Last().Field("bunkers"));   // a map of no bunkers goes out as an empty list
+        Assert.Empty(EngineHost.Exceptions);
     }
 
     [Fact]
@@ -176,6 +180,10 @@ public class EditorTests : Scene
         Transform[] rows = mapsPopup.transform.Cast<Transform>().ToArray();
         Assert.Equal(new[] { "Map0", "Map1" }, rows.Select(r => r.GetComponent<UILabel>().text));
         Assert.Equal("Map1", rows[1].GetComponentInChildren<CloseButtonManager>().MapName);
+        int answers = 0;
+        editor.StartCoroutine(CustomMapEditor.GetMapNames(names => answers++));
+        Frames(3);
+        Assert.Equal(1, answers);
 
         rows[1].Find("Close").SendMessage("OnClick");
         Frames(3);

@@ -34,6 +34,7 @@ public class StorageTests : Scene
             Assert.Equal(2, XmlEditor.GetNumberOfElementsInMap("Arena"));
             Assert.Equal(1, XmlEditor.GetNumberOfElementsInMap("Default"));
 
+            XmlEditor.WriteToXml("Arena", positions, rotations, new[] { "Snake", "Dorito" }, 2);   // a second map of that name
             XmlEditor.DeleteFromList("Arena");
             Assert.False(XmlEditor.DoesMapAlreadyExists("Arena"));
             Assert.True(XmlEditor.DoesMapAlreadyExists("Default"));
