@@ -83,7 +83,7 @@ public class BotEnemyAIScript : Photon.MonoBehaviour
 
     void OnDestroy(){
         if (PhotonNetwork.isMasterClient)
-        RoomManager.Set_FakeRoomBotCount(RoomManager.Get_FakeRoomBotCount(PhotonNetwork.room) - 1);
+            RoomManager.Set_FakeRoomBotCount(RoomManager.Get_FakeRoomBotCount(PhotonNetwork.room) - 1);
     }
     void Start()
     {
