@@ -29,7 +29,7 @@ public class DacalReceiver : MonoBehaviour
 
     void Start()
     {
-        MeshRenderer[] meshRends = (gameObject).GetComponentsInChildren<MeshRenderer>();
+        MeshRenderer[] meshRends = gameObject.GetComponentsInChildren<MeshRenderer>();
 
         GameObject[] gameObjects = GameObject.FindGameObjectsWithTag("Player");
 

@@ -33,7 +33,7 @@ public class DecalManager : MonoBehaviour
 		Particle splat;
 		splat = new Particle();
 		splat.position = position;
-		splat.rotation = (float)Random.Range(0,360);
+		splat.rotation = Random.Range(0,360);
 		m_splats.Add(splat);
 		m_particleEmitter.Emit(splat.position, Vector3.zero, m_particleEmitter.minSize, m_particleEmitter.maxEnergy, Color.white, splat.rotation, 0f);
 	}

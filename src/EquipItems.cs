@@ -18,7 +18,7 @@ public class EquipItems : MonoBehaviour
 
 			// The quality index is picked from 0 to 11 inclusive, because the int Range excludes
 			// the maximum.
-			int itemLevel = 12;
+			int qualityLevels = (int)InvGameItem.Quality._LastDoNotUse;
 
 			for (int i = 0, imax = itemIDs.Length; i < imax; ++i)
 			{
@@ -28,7 +28,7 @@ public class EquipItems : MonoBehaviour
 				if (bi != null)
 				{
 					InvGameItem item = new InvGameItem(id, bi);
-					item.quality = (InvGameItem.Quality)UnityEngine.Random.Range(0, itemLevel);
+					item.quality = (InvGameItem.Quality)UnityEngine.Random.Range(0, qualityLevels);
 					item.itemLevel = NGUITools.RandomRange(bi.minItemLevel, bi.maxItemLevel);
 					equipment.Equip(item);
 				}

@@ -14,13 +14,13 @@ public class EquipRandomItem : MonoBehaviour
 		List<InvBaseItem> items = InvDatabase.list[0].items;
 		if (items.Count == 0) return;
 
-		int itemLevel = 12;
+		int qualityLevels = (int)InvGameItem.Quality._LastDoNotUse;
 
 		int id = UnityEngine.Random.Range(0, items.Count);
 		InvBaseItem bi = items[id];
 
 		InvGameItem item = new InvGameItem(id, bi);
-		item.quality = (InvGameItem.Quality)UnityEngine.Random.Range(0, itemLevel);
+		item.quality = (InvGameItem.Quality)UnityEngine.Random.Range(0, qualityLevels);
 		item.itemLevel = NGUITools.RandomRange(bi.minItemLevel, bi.maxItemLevel);
 		equipment.Equip(item);
 	}

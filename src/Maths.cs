@@ -270,8 +270,7 @@ public static class Maths
 
 	public static Vector2 ToVector2(Vector3 vec)
 	{
-		// Casts through Vector3, which drops z.
-		return (Vector2)new Vector3(vec.x, vec.y);
+		return new Vector2(vec.x, vec.y);
 	}
 
 
@@ -311,7 +310,7 @@ public static class Maths
 
 		// Dont consider rolled camera
 
-		Vector3 p = new Vector3(0, Mathf.Tan(0.0174532925f * Camera.main.fieldOfView * 0.5f), 1);
+		Vector3 p = new Vector3(0, Mathf.Tan(Mathf.Deg2Rad * Camera.main.fieldOfView * 0.5f), 1);
 		Debug.Log(Vector3.Angle(p, Vector3.forward));
 
 		rect.y = camTrans.position.y - p.y * Mathf.Abs(d);
