@@ -43,7 +43,7 @@ public class InvDatabase : MonoBehaviour
     public int databaseID;
     public List<InvBaseItem> items = new List<InvBaseItem>();
 
-    public static InvDatabase[] list { get { return (InvDatabase[])Array.ConvertAll(FindObjectsOfType(typeof(InvDatabase)), o => (InvDatabase)o); } }
+    public static InvDatabase[] list { get { return Array.ConvertAll(FindObjectsOfType(typeof(InvDatabase)), o => (InvDatabase)o); } }
 
     /// <summary>A full item id is (databaseID &lt;&lt; 16) | id16.</summary>
     public static InvBaseItem FindByID(int id32)

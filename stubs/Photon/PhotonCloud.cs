@@ -25,9 +25,8 @@ public static class PhotonCloud
     internal static readonly List<Room> rooms = new List<Room>();
     public static readonly List<Message> Sent = new List<Message>();
     static readonly Dictionary<int, int> s_lastViewId = new Dictionary<int, int>();
-    static int s_lastRemoteActor = 100;
 
-    internal static void Reset() { rooms.Clear(); Sent.Clear(); s_lastViewId.Clear(); s_lastRemoteActor = 100; }
+    internal static void Reset() { rooms.Clear(); Sent.Clear(); s_lastViewId.Clear(); }
 
     internal static Room FindRoom(string name) { return rooms.FirstOrDefault(r => r.name == name); }
 

@@ -76,7 +76,7 @@ namespace UnityEngine
         public Texture mainTexture;
         public Color color = Color.white;
         public Material(Shader shader) { this.shader = shader; }
-        readonly System.Collections.Generic.Dictionary<string, Texture> m_textures = new System.Collections.Generic.Dictionary<string, Texture>();
+        readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
         public void SetTexture(string propertyName, Texture texture)
         {
             if (propertyName == "_MainTex") mainTexture = texture; else m_textures[propertyName] = texture;
