@@ -33,7 +33,7 @@ public class KongregateScript : MonoBehaviour
 	
 	#region Unity Functions
 	
-	public static Kongregate kongregateStatus = new Kongregate();
+	public static Kongregate kongregateStatus = Kongregate.undefined;
 	void Awake()
 	{
 		DontDestroyOnLoad(this.gameObject);

@@ -456,7 +456,7 @@ public class LoginMenuHUD : MonoBehaviour
         }
     }
 
-    IEnumerator RegisterUser(string pb_username, string pb_password, string pb_email, string pb_fullname, string pb_captcha, string m_randomParam)
+    IEnumerator RegisterUser(string pb_username, string pb_password, string pb_email, string pb_fullname, string pb_captcha, string randomParam)
     {
         WWWForm form = new WWWForm();
         Debug.Log(pb_username);
@@ -468,8 +468,8 @@ public class LoginMenuHUD : MonoBehaviour
         form.AddField("name", pb_fullname);
         Debug.Log(pb_captcha);
         form.AddField("captchatext", pb_captcha);
-        Debug.Log(m_randomParam);
-        form.AddField("random", m_randomParam);
+        Debug.Log(randomParam);
+        form.AddField("random", randomParam);
 
         Hashtable postHeader = new Hashtable();
         postHeader.Add("Accept-Language", "en-US,en;q=0.8");

@@ -14,9 +14,8 @@ public class jsonParser : UnityEngine.MonoBehaviour {
         // On a request error nothing is logged.
         if (www.error == null)
         {
-            string Number = string.Empty;
-            Number = GetValue(www.text, "status");
-            UnityEngine.Debug.Log(Number);
+            string status = GetValue(www.text, "status");
+            UnityEngine.Debug.Log(status);
         }
     }
 
