@@ -62,10 +62,10 @@ public class GameManagerScript : MonoBehaviour
         {
             hudScript = GameObject.Find("MainMenu").GetComponent<HUDScript>();
 
-            errorPanel = hudScript.transform.Find("Camera/Anchor/ServerErrorPanel").gameObject as GameObject;
+            errorPanel = hudScript.transform.Find("Camera/Anchor/ServerErrorPanel").gameObject;
             errorPanel.gameObject.SetActive(false);
 
-            loadingPanel = hudScript.transform.Find("Camera/Anchor/LoadingPanel").gameObject as GameObject;
+            loadingPanel = hudScript.transform.Find("Camera/Anchor/LoadingPanel").gameObject;
 
             gameAnalyticsScript = GameObject.Find("GameManager").GetComponent<GameAnalyticsSetup>();
             mainMenuHUD = GameObject.Find("MainMenuPanel");
@@ -263,7 +263,7 @@ public class GameManagerScript : MonoBehaviour
             // With a level not in the list botCount stays 0 and no bots spawn.
             for (int x = 0; x < botCount; x++)
             {
-                GameObject bot = PhotonNetwork.Instantiate("Agent", new Vector3(0, 0, 0), Quaternion.identity, 0).gameObject;
+                PhotonNetwork.Instantiate("Agent", new Vector3(0, 0, 0), Quaternion.identity, 0);
             }
         }
     }

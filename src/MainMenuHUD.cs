@@ -638,13 +638,13 @@ public class MainMenuHUD : MonoBehaviour
         loaderPanel.SetActive(true);
         // Posts the current and new password with the player ID; the loader stays up until the
         // request finishes.
-        WWW loginWebService = new WWW(kChangePassWebPath + "changepwd.php", form.data, postHeader);
-        yield return loginWebService;
+        WWW changePassRequest = new WWW(kChangePassWebPath + "changepwd.php", form.data, postHeader);
+        yield return changePassRequest;
         loaderPanel.SetActive(false);
 
-        if (loginWebService.error != null)
+        if (changePassRequest.error != null)
         {
-            Debug.Log(loginWebService.error);
+            Debug.Log(changePassRequest.error);
             ShowChangePassPopupError("Change Of Password Failed");
             // The fields are cleared after any failure so the user has to enter all three again.
             changePasswordGO.transform.Find("OldPassInput").GetComponent<UIInput>().value = string.Empty;
@@ -653,13 +653,13 @@ public class MainMenuHUD : MonoBehaviour
         }
         else
         {
-            Debug.Log(loginWebService.text);
+            Debug.Log(changePassRequest.text);
             // The server reports failures in the body with a success status, so a missing
             // transport error is not enough; any body containing "ERROR" is treated as a
             // rejection.
-            if (loginWebService.text.Contains("ERROR"))
+            if (changePassRequest.text.Contains("ERROR"))
             {
-                string errorText = loginWebService.text;
+                string errorText = changePassRequest.text;
                 // Skips the first 8 characters, assuming the reply starts with a fixed 8-character
                 // error prefix before the message; a reply shorter than 8 characters that still
                 // contains "ERROR" throws here.
@@ -749,7 +749,6 @@ public class MainMenuHUD : MonoBehaviour
             colorsCreated = true;
 
             GameObject colorGrid = colorPickerPanel.transform.Find("ColorPickerGrid").gameObject;
-            int index = 0;
 
             foreach (Color color in paintballColors)
             {

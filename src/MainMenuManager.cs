@@ -650,7 +650,7 @@ public class MainMenuManager : MonoBehaviour {
         }
     }
 
-    private IEnumerator RegisterUser(string pb_username, string pb_password, string pb_email, string pb_fullname, string pb_captcha, string m_randomParam)
+    private IEnumerator RegisterUser(string pb_username, string pb_password, string pb_email, string pb_fullname, string pb_captcha, string randomParam)
     {
         WWWForm form = new WWWForm();
 
@@ -663,8 +663,8 @@ public class MainMenuManager : MonoBehaviour {
         form.AddField("name", pb_fullname);
         Debug.Log(pb_captcha);
         form.AddField("captchatext", pb_captcha);
-        Debug.Log(m_randomParam);
-        form.AddField("random", m_randomParam);
+        Debug.Log(randomParam);
+        form.AddField("random", randomParam);
 
         WWW www = new WWW("http://arena-site.example/webplayer/register.php", form.data);
 
@@ -1110,32 +1110,32 @@ public class MainMenuManager : MonoBehaviour {
 
     public void OnCharacterCustomize(string type, int index)
     {
-        string temp = type + " " + index;
+        string typeAndIndex = type + " " + index;
         if (type.Contains("Costume"))
         {
                 costumeObject.gameObject.renderer.material = costumeMaterials[index];
-                PlayerStatistics.instance.CostumeType = temp;
+                PlayerStatistics.instance.CostumeType = typeAndIndex;
                 // SAVE TO SERVER
                 if(!PlayerStatistics.instance.demoAccount)
-                    StartCoroutine(PlayerStatistics.instance.SendData("CostumeType", temp, false));
+                    StartCoroutine(PlayerStatistics.instance.SendData("CostumeType", typeAndIndex, false));
                 // SAVE TO SERVER
         }
         else if (type.Contains("Helmet"))
         {
             helmetObject.gameObject.renderer.material = helmetMaterials[index];
-                PlayerStatistics.instance.HelmetType = temp;
+                PlayerStatistics.instance.HelmetType = typeAndIndex;
                 // SAVE TO SERVER
                 if(!PlayerStatistics.instance.demoAccount)
-                    StartCoroutine(PlayerStatistics.instance.SendData("HelmetType", temp, false));
+                    StartCoroutine(PlayerStatistics.instance.SendData("HelmetType", typeAndIndex, false));
                 // SAVE TO SERVER
         }
             else if (type.Contains("Mask"))
             {
                 maskObject.gameObject.renderer.material = maskMaterials[index];
-                PlayerStatistics.instance.MaskType = temp;
+                PlayerStatistics.instance.MaskType = typeAndIndex;
                 // SAVE TO SERVER
                 if(!PlayerStatistics.instance.demoAccount)
-                    StartCoroutine(PlayerStatistics.instance.SendData("MaskType", temp, false));
+                    StartCoroutine(PlayerStatistics.instance.SendData("MaskType", typeAndIndex, false));
                 // SAVE TO SERVER
             }
     }
@@ -1372,32 +1372,32 @@ public class MainMenuManager : MonoBehaviour {
         CancelInvoke("DisableNotification");
     }
 
-    void JoinButtonClick(string[] _name)
+    void JoinButtonClick(string[] roomAndLevel)
     {
         Debug.Log(PlayerStatistics.instance.paintballColor);
-        Debug.Log("Level to Load " + _name[1]);
+        Debug.Log("Level to Load " + roomAndLevel[1]);
         PlayerManager.SetPlayerColour(PhotonNetwork.player, PlayerStatistics.instance.RGBToHex(PlayerStatistics.instance.paintballColor));
         if (Application.isWebPlayer)
         {
-            ReadyRoomScript.newLevelToLoad = _name[1];
-            if (AssetBundleManager.CheckBundleCacheStatus(GetCurrentLevelURL(_name[1])))
+            ReadyRoomScript.newLevelToLoad = roomAndLevel[1];
+            if (AssetBundleManager.CheckBundleCacheStatus(GetCurrentLevelURL(roomAndLevel[1])))
             {
                 Debug.Log("Already Downloaded Load From Memory");
-                StartCoroutine(LoadCurrentLevel(GetCurrentLevelURL(_name[1]), false, true, _name[0]));
+                StartCoroutine(LoadCurrentLevel(GetCurrentLevelURL(roomAndLevel[1]), false, true, roomAndLevel[0]));
             }
             else
             {
                 Debug.Log("Never Downloaded Download Now");
-                StartCoroutine(LoadCurrentLevel(GetCurrentLevelURL(_name[1]), true, true, _name[0]));
+                StartCoroutine(LoadCurrentLevel(GetCurrentLevelURL(roomAndLevel[1]), true, true, roomAndLevel[0]));
             }
         }
         else
         {
-            Messenger.Broadcast("JoinRoom", _name[0]);
+            Messenger.Broadcast("JoinRoom", roomAndLevel[0]);
         }
     }
 
-    IEnumerator LoadCurrentLevel(string url, bool redownload, bool mapAlreadyLoaded, string serverName)
+    IEnumerator LoadCurrentLevel(string url, bool redownload, bool joinClick, string serverName)
     {
         if (redownload)
         {
@@ -1411,11 +1411,11 @@ public class MainMenuManager : MonoBehaviour {
             AssetBundleManager.Unload(url, 1, true);
         }
         yield return StartCoroutine(AssetBundleManager.downloadAssetBundle(url, 2));
-        if (!mapAlreadyLoaded && newRoomSettings != null)
+        if (!joinClick && newRoomSettings != null)
         {
             Messenger.Broadcast("CreatAndJoinEmptyRoom", newRoomSettings, newRoomSettings.m_levelName);
         }
-        if (mapAlreadyLoaded && (cacheDownloadStarted || !redownload))
+        if (joinClick && (cacheDownloadStarted || !redownload))
         {
             // GameManagerScript.OnJoinedRoom loads the ready room, or the level of a match in progress.
             PhotonNetwork.JoinRoom(serverName);
@@ -1657,13 +1657,13 @@ public class MainMenuManager : MonoBehaviour {
             }
             else if (data["response"]["user"].ToString() == "old")
             {
-                string userId = string.Empty;
+                string userName = string.Empty;
                 if (data["response"]["userName"].ToString() != null)
                 {
-                    userId = data["response"]["userName"].ToString();
+                    userName = data["response"]["userName"].ToString();
                 }
 
-                StartCoroutine(ShowSeverPanelFB(id, userId));
+                StartCoroutine(ShowSeverPanelFB(id, userName));
             }
 
         }
