@@ -27,11 +27,11 @@ public class Escape : MonoBehaviour
 	{
 		
 		transform.parent.audio.Play();
-		TweenScale script1 = TweenScale.Begin (escapePannel.gameObject, 0.08f, Vector3.zero);
-		script1.from = new Vector3 (2.0f, 2.0f, 2.0f);
-		script1.method = UITweener.Method.EaseOut;
-		script1.callWhenFinished = "CancelEscapeAction";
-		script1.eventReceiver = this.gameObject;
+		TweenScale scaleTweener = TweenScale.Begin (escapePannel.gameObject, 0.08f, Vector3.zero);
+		scaleTweener.from = new Vector3 (2.0f, 2.0f, 2.0f);
+		scaleTweener.method = UITweener.Method.EaseOut;
+		scaleTweener.callWhenFinished = "CancelEscapeAction";
+		scaleTweener.eventReceiver = this.gameObject;
 	}
 	
 	void CancelEscapeAction()

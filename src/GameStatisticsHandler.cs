@@ -27,9 +27,9 @@ public class GameStatisticsHandler : MonoBehaviour
 
 	void Start()
 	{
-		gridLowerLimit = (transform.Find("Panel_Limits/LowerLimit") as Transform);
-		gridUpperLimit = (transform.Find("Panel_Limits/UpperLimit") as Transform);
-		statisticsLine_GO = (transform.Find("GameStatistics_Labels") as Transform).gameObject;
+		gridLowerLimit = transform.Find("Panel_Limits/LowerLimit");
+		gridUpperLimit = transform.Find("Panel_Limits/UpperLimit");
+		statisticsLine_GO = transform.Find("GameStatistics_Labels").gameObject;
 	
 	}
 
@@ -84,7 +84,7 @@ public class GameStatisticsHandler : MonoBehaviour
         }
 
         // Each shift raises the parent 25 units in 0.02 s; lines reparented here move with it.
-        TweenPosition moveObj = TweenPosition.Begin((gridUpperLimit as Transform).gameObject, 0.02f, new Vector3(gridUpperLimit.localPosition.x, gridUpperLimit.localPosition.y + 25.0f, gridUpperLimit.localPosition.z));
+        TweenPosition moveObj = TweenPosition.Begin(gridUpperLimit.gameObject, 0.02f, new Vector3(gridUpperLimit.localPosition.x, gridUpperLimit.localPosition.y + 25.0f, gridUpperLimit.localPosition.z));
         moveObj.method = UITweener.Method.EaseIn;
 
         yield return new WaitForSeconds(0.02f);

@@ -32,10 +32,10 @@ public class GameStatisticsLineScript : MonoBehaviour
 	
 	void Start()
 	{
-		nguiCamera = (transform.root.transform.Find("Camera") as Transform).camera;
+		nguiCamera = transform.root.transform.Find("Camera").camera;
 
 		gameStatisticsHandler = GameObject.FindWithTag("StatisticsPanel").GetComponent<GameStatisticsHandler>();
-		deadEnd = (gameStatisticsHandler.transform.Find("Panel_Limits/DeadEnd") as Transform); 
+		deadEnd = gameStatisticsHandler.transform.Find("Panel_Limits/DeadEnd"); 
 
 		targetLabel = transform.FindChild("Target_Label").GetComponent<UILabel>();
 		messageLabel = transform.FindChild("Message_Label").GetComponent<UILabel>();

@@ -31,7 +31,7 @@ public class ReadyRoomScript : MonoBehaviour
     {
         readyRoomGUI = GameObject.Find("ReadyRoom_GUI");
         playerGridGO = readyRoomGUI.transform.Find("Camera/Anchor/Players_Display_Panel/PlayerList/SubPanel/PlayerGrid").GetComponent<UIGrid>();
-        completeLoader = (readyRoomGUI.transform.Find("Camera/Anchor/Loader_Panel") as Transform).gameObject;
+        completeLoader = readyRoomGUI.transform.Find("Camera/Anchor/Loader_Panel").gameObject;
         currentPlayerList = PhotonNetwork.playerList;
         currentPlayerLine_List = new System.Collections.Generic.List<GameObject>();
         readyRoomHelperScript = GetComponent<ReadyRoomHelper>();
