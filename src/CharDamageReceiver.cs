@@ -72,10 +72,10 @@ public class CharDamageReceiver : MonoBehaviour
         Debug.Log("Hit scored on a " + m_damageZone.ToString());
     }
 
-    public void GrenadeHit(float grenadeHit)
+    public void GrenadeHit(float grenadeDamage)
     {
         // Grenade damage skips the zone modifier and never counts as a headshot.
-        m_photonView.RPC("TookHit", m_photonView.owner, grenadeHit);
+        m_photonView.RPC("TookHit", m_photonView.owner, grenadeDamage);
     }
 
     #endregion

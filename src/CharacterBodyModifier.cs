@@ -19,8 +19,8 @@ public class CharacterBodyModifier : Photon.MonoBehaviour {
 	private float rotationX = 0F;
 	private float rotationZ = 0F;
 	
-	private float originalRotationZ;
-	private float originalRotationX;
+	private float receivedRotationZ;
+	private float receivedRotationX;
 	
 	void LateUpdate () {
 		
@@ -37,8 +37,8 @@ public class CharacterBodyModifier : Photon.MonoBehaviour {
 			}
 		} else {
 			// Remote bodies ease 10% per frame toward the received angles, the yaw the short way round.
-			rotationZ = Mathf.Lerp(rotationZ, originalRotationZ, 0.1f);
-			rotationX = Mathf.LerpAngle(rotationX, originalRotationX, 0.1f);
+			rotationZ = Mathf.Lerp(rotationZ, receivedRotationZ, 0.1f);
+			rotationX = Mathf.LerpAngle(rotationX, receivedRotationX, 0.1f);
 			
 			transform.localEulerAngles = new Vector3(0, rotationX, rotationZ);
 		}
@@ -64,8 +64,8 @@ public class CharacterBodyModifier : Photon.MonoBehaviour {
 			stream.SendNext(rotationZ);
 			stream.SendNext(rotationX);
 		} else if(stream.isReading){
-			originalRotationZ = (float)stream.ReceiveNext();
-			originalRotationX = (float)stream.ReceiveNext();
+			receivedRotationZ = (float)stream.ReceiveNext();
+			receivedRotationX = (float)stream.ReceiveNext();
 		}
 	}
 }

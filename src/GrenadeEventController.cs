@@ -234,7 +234,7 @@ public class GrenadeEventController : Photon.MonoBehaviour
 	void HadCollision(RaycastHit hit, Vector3 l_direction)
 	{
 		DecalType decal = m_splatPrefab[Random.Range(0, m_splatPrefab.Length)];
-		Material decalMaterialCopy = (Material)Instantiate (decal.i_material) as Material;
+		Material decalMaterialCopy = (Material)Instantiate (decal.i_material);
 		decalMaterialCopy.SetTexture("_SourceBumpMap", null);
 		Mesh mesh = DecalCreator.CreateDecalMesh(decal, hit.point, l_direction, hit.collider.gameObject);
 		

@@ -228,7 +228,7 @@ public class PaintBall_BulletScript : Photon.MonoBehaviour
         {
             // The upper bound of int Random.Range is exclusive, so the last splat type is never
             // picked here.
-            DecalType thisMaterial = m_splatPrefab[Random.Range(0, m_splatPrefab.Length - 1)];
+            DecalType splatType = m_splatPrefab[Random.Range(0, m_splatPrefab.Length - 1)];
             Instantiate(m_impactSoundPrefab, position, Quaternion.identity);
         }
     }
@@ -238,7 +238,7 @@ public class PaintBall_BulletScript : Photon.MonoBehaviour
         Material thisMat = Instantiate(currentObject.i_material) as Material;
         thisMat.SetTexture("_SourceBumpMap", null);
         Mesh newDecal = DecalCreator.CreateDecalMesh(currentObject, hit.point, l_direction, hit.collider.gameObject);
-        GameObject obj = DecalCreator.CreateDynamicDecal(newDecal, hit.collider.gameObject, currentObject, thisMat);
+        GameObject decalObject = DecalCreator.CreateDynamicDecal(newDecal, hit.collider.gameObject, currentObject, thisMat);
         // Rotating 0 degrees gives the identity rotation; the real orientation comes from setting
         // transform.up to the surface normal on the next line.
         GameObject particleObj = (GameObject)Instantiate(m_particleEffect, hit.point, Quaternion.AngleAxis(0, hit.normal));
@@ -267,10 +267,10 @@ public class PaintBall_BulletScript : Photon.MonoBehaviour
             playerObject = hit.collider.transform.Find("MaleSoldier").transform.Find("tps_body").gameObject;
         }
         Mesh newDecal = DecalCreator.CreateDecalMesh(currentObject, position, l_direction, playerObject, Vector3.zero);
-        GameObject obj = DecalCreator.CreateDynamicSkinnedDecal(newDecal, playerObject, currentObject, null);
-        if (obj)
+        GameObject decalObject = DecalCreator.CreateDynamicSkinnedDecal(newDecal, playerObject, currentObject, null);
+        if (decalObject)
         {
-            obj.name = "Decal";
+            decalObject.name = "Decal";
         }
         if (hit.transform.root.GetComponent<PlayerCategory>().playerType == PlayerCategory.PlayerType.Human)
         {
@@ -280,10 +280,10 @@ public class PaintBall_BulletScript : Photon.MonoBehaviour
             if (hit.transform.gameObject &&
             hit.transform.gameObject.GetPhotonView() &&
             hit.transform.gameObject.GetPhotonView().photonView.isMine
-           && obj != null)
+           && decalObject != null)
             {
-                Destroy(obj);
-                hit.transform.root.gameObject.GetComponent<MovementAnimationSetup>().RemoveCreatedSplat(obj);
+                Destroy(decalObject);
+                hit.transform.root.gameObject.GetComponent<MovementAnimationSetup>().RemoveCreatedSplat(decalObject);
                 return;
             }
         }

@@ -32,10 +32,10 @@ public class PlayerCollectionScript : Photon.MonoBehaviour
 		costumeAlreadySet = false;
 		if(photonView.isMine)
 		{
-			TemporaryInvoke();
+			SendTpsCostume();
 		}
 	}
-	void TemporaryInvoke()
+	void SendTpsCostume()
 	{
 		photonView.RPC("SetTpsCostume",PhotonTargets.OthersBuffered
 					   ,PlayerStatistics.instance.CostumeType

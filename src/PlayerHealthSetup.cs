@@ -44,7 +44,7 @@ public class PlayerHealthSetup : Photon.MonoBehaviour
         controller = GetComponent<CharacterController>();
         maleBody = transform.FindChild("MaleSoldier").gameObject;
         fps_CordinatorScript = GameObject.Find("FPSCoordinator").GetComponent<FPSCoordinator>();
-        Respawn.RegisterPlayer(base.GetComponent<PlayerCategory>());
+        Respawn.RegisterPlayer(GetComponent<PlayerCategory>());
     }
 
     void Start()
@@ -64,12 +64,12 @@ public class PlayerHealthSetup : Photon.MonoBehaviour
 
     void OnDestroy()
     {
-        Respawn.UnRegisterPlayer(base.GetComponent<PlayerCategory>());
+        Respawn.UnRegisterPlayer(GetComponent<PlayerCategory>());
     }
 
     void OnApplicationQuit()
     {
-        Respawn.UnRegisterPlayer(base.GetComponent<PlayerCategory>());
+        Respawn.UnRegisterPlayer(GetComponent<PlayerCategory>());
     }
     void Update()
     {
@@ -121,7 +121,7 @@ public class PlayerHealthSetup : Photon.MonoBehaviour
             {
                 if (player.gameObject.GetPhotonView().photonView.owner != PhotonNetwork.player)
                 {
-                    player.gameObject.GetComponent<PlayerHealthSetup>().photonView.RPC("PlayBoomSound", player.gameObject.GetComponent<PlayerHealthSetup>().photonView.owner, new object[0]);
+                    player.gameObject.GetComponent<PlayerHealthSetup>().photonView.RPC("PlayBoomSound", player.gameObject.GetComponent<PlayerHealthSetup>().photonView.owner);
                 }
             }
         }
@@ -181,7 +181,7 @@ public class PlayerHealthSetup : Photon.MonoBehaviour
         {
             if (player.gameObject.GetPhotonView().photonView.owner != PhotonNetwork.player)
             {
-                player.gameObject.GetComponent<PlayerHealthSetup>().photonView.RPC("PlayBoomSound", player.gameObject.GetComponent<PlayerHealthSetup>().photonView.owner, new object[0]);
+                player.gameObject.GetComponent<PlayerHealthSetup>().photonView.RPC("PlayBoomSound", player.gameObject.GetComponent<PlayerHealthSetup>().photonView.owner);
             }
         }
     }
@@ -204,7 +204,7 @@ public class PlayerHealthSetup : Photon.MonoBehaviour
         {
             if (player.gameObject.GetPhotonView().photonView.owner != PhotonNetwork.player)
             {
-                player.gameObject.GetComponent<PlayerHealthSetup>().photonView.RPC("PlayBoomSound", player.gameObject.GetComponent<PlayerHealthSetup>().photonView.owner, new object[0]);
+                player.gameObject.GetComponent<PlayerHealthSetup>().photonView.RPC("PlayBoomSound", player.gameObject.GetComponent<PlayerHealthSetup>().photonView.owner);
             }
         }
     }
@@ -229,7 +229,7 @@ public class PlayerHealthSetup : Photon.MonoBehaviour
         transform.FindChild("MaleSoldier/Bip01/Bip01 Pelvis/Bip01 Spine/Bip01 Spine1/Bip01 Spine2/Bip01 Spine3/Bip01 Neck/Bip01 Head/HeadCollider").collider.enabled = true;
 
 
-        Vector3 respawnPos = Respawn.GetSafeRespawnPoint(base.GetComponent<PlayerCategory>());
+        Vector3 respawnPos = Respawn.GetSafeRespawnPoint(GetComponent<PlayerCategory>());
         transform.position = respawnPos;
 
         PlayerManager.SetPointTween(PhotonNetwork.player, false);
@@ -334,9 +334,9 @@ public class PlayerHealthSetup : Photon.MonoBehaviour
                     PhotonNetwork.Instantiate("BoomSound", Vector3.zero, Quaternion.identity, 0);
                     foreach (PlayerCategory player in Respawn.m_players)
                     {
-                        if (!player.gameObject.Equals(base.gameObject))
+                        if (!player.gameObject.Equals(gameObject))
                         {
-                            player.gameObject.GetComponent<PlayerHealthSetup>().photonView.RPC("PlayBoomSound", player.gameObject.GetComponent<PlayerHealthSetup>().photonView.owner, new object[0]);
+                            player.gameObject.GetComponent<PlayerHealthSetup>().photonView.RPC("PlayBoomSound", player.gameObject.GetComponent<PlayerHealthSetup>().photonView.owner);
                         }
                     }
                 }

@@ -127,7 +127,7 @@ public class PlayerShootSetup : Photon.MonoBehaviour {
 		//Movemnet animation sync with the gun behavior
 		movementAnimationScript = GetComponent<MovementAnimationSetup>();
 
-		// The third person animation is kept for shoot delay estimates but no shown code reads it.
+		// The third person animation is kept for shoot delay estimates but no code reads it.
 		tpsAnimation = transform.FindChild("MaleSoldier").animation;
 		
 		//Refference to te animation of the weapon in first person
@@ -154,7 +154,7 @@ public class PlayerShootSetup : Photon.MonoBehaviour {
 
 
 		//Weapon Camera placed in fps camera for firing accurate raycast bullets
-		fps_WeaponCamera = transform.FindChild("FPSCamera").transform.FindChild("WeaponCamera").camera as Camera;
+		fps_WeaponCamera = transform.FindChild("FPSCamera").transform.FindChild("WeaponCamera").camera;
 	
 
 	
