@@ -262,7 +262,7 @@ public class BotEnemyAIScript : Photon.MonoBehaviour
 		}
         // Past 15 units the lock is released early, so the next SwitchTarget can choose a closer
         // target.
-        if (Vector3.Distance(this.transform.position, ((Transform)target).transform.position) > 15f)
+        if (Vector3.Distance(this.transform.position, target.transform.position) > 15f)
         {
             canChangeTarget = true;
         }

@@ -112,12 +112,7 @@ public class BotShootSetup : Photon.MonoBehaviour
     [RPC]
     void LaunchBulletOnNetwork(Vector3 bulletSpawnPoint, Quaternion bulletDirection, bool followTarget, Vector3 targetPos, PhotonMessageInfo info)
     {
-		GameObject tempPaintBallPrefab_Remote;
-		 
-			tempPaintBallPrefab_Remote = paintBallPrefab_Remote;
-       
-        
-        launchedBullet_Remote = Instantiate(tempPaintBallPrefab_Remote, bulletSpawnPoint, bulletDirection) as GameObject;
+        launchedBullet_Remote = Instantiate(paintBallPrefab_Remote, bulletSpawnPoint, bulletDirection) as GameObject;
         launchedBullet_Remote.GetComponent<PaintBall_BulletScript>().Launch_Bullet(bulletDirection);
         launchedBullet_Remote.GetComponent<PaintBall_BulletScript>().myPlayer = gameObject;
 		// The network sender is stored as the bullet's owner, and points from its hits are
