@@ -89,12 +89,12 @@ public class CustomMapEditor : MonoBehaviour
 										bunkerNamesArray[j] = newData ["bunkers"] [j] ["type"].ToString ();
 										
 										string tempPos = newData ["bunkers"] [j] ["position"].ToString ();
-										string[] splitedString = tempPos.Split (',');
+										string[] positionParts = tempPos.Split (',');
 										
 										string tempRot = newData ["bunkers"] [j] ["rotation"].ToString ();
-										string[] splitedString2 = tempRot.Split (',');
-										bunkerPositionsArray[j] = new Vector3(float.Parse (splitedString[0]), float.Parse (splitedString[1]), float.Parse (splitedString[2]));
-										bunkerRotationsArray[j] = new Vector3(float.Parse (splitedString2[0]), float.Parse (splitedString2[1]), float.Parse (splitedString2[2]));
+										string[] rotationParts = tempRot.Split (',');
+										bunkerPositionsArray[j] = new Vector3(float.Parse (positionParts[0]), float.Parse (positionParts[1]), float.Parse (positionParts[2]));
+										bunkerRotationsArray[j] = new Vector3(float.Parse (rotationParts[0]), float.Parse (rotationParts[1]), float.Parse (rotationParts[2]));
 									}
 								}
 							}
@@ -111,17 +111,17 @@ public class CustomMapEditor : MonoBehaviour
 		Debug.Log (API);
 		string[] bunkers = null;
 		bunkers = new string[length];
-		string someString = string.Empty;
+		string encodedBunkers = string.Empty;
 		for(int i = 0; i < length; i++)
 		{
 			Debug.Log(position[i]);
 			Debug.Log(rotation[i]);
 			bunkers[i] = "%7B%22position%22:%22" + position[i].x + "," + position[i].y + "," + position[i].z + "%22,%22rotation%22:%22" + rotation[i].x + "," + rotation[i].y + "," + rotation[i].z + "%22,%22type%22:%22" + bunkerType[i] + "%22%7D,";
-			someString += bunkers[i];
+			encodedBunkers += bunkers[i];
 		}
 		
-		Debug.Log(someString);
-		WWW response = new WWW ("http://game.example/webplayer/post_map.php?name=" + mapName + "&userid=" + PlayerStatistics.instance.playerID + "&bunkers=%5B" + someString.TrimEnd(',') + "%5D");
+		Debug.Log(encodedBunkers);
+		WWW response = new WWW ("http://game.example/webplayer/post_map.php?name=" + mapName + "&userid=" + PlayerStatistics.instance.playerID + "&bunkers=%5B" + encodedBunkers.TrimEnd(',') + "%5D");
 		yield return response;
 		Debug.Log (response.text);
 		JsonData data = JsonMapper.ToObject (response.text);

@@ -280,13 +280,13 @@ public class FieldEditor : MonoBehaviour
 
 			Debug.Log(PlayerStatistics.instance.playerID);
 
-			bool isUnique = false;
+			bool nameTaken = false;
 
 			yield return StartCoroutine(CustomMapEditor.SaveCustomMap(mapName, bunkerPosition, bunkerRotation, bunkerType, counter, (value) => {
-				isUnique = value;	
+				nameTaken = value;	
 			}));
 
-			if(isUnique)
+			if(nameTaken)
 			{
 				cantSaveMapPopupPanel.SetActive(true);
 				cantSaveMapPopupPanel.transform.Find("Label").GetComponent<UILabel>().text = "Oops!! Map Name Must Be Uniqe\nTry another name...";
@@ -329,9 +329,9 @@ public class FieldEditor : MonoBehaviour
 		GameObject[]	bunkers	= GameObject.FindGameObjectsWithTag("Bunker");
 		if(bunkers.Length > 0)
 		{
-			ArrayList temp = new ArrayList();
-			yield return StartCoroutine(CustomMapEditor.GetMapNames(value => temp = value));
-			if(temp.Count != 4) {
+			ArrayList mapNames = new ArrayList();
+			yield return StartCoroutine(CustomMapEditor.GetMapNames(value => mapNames = value));
+			if(mapNames.Count != 4) {
 				NGUITools.SetActive(gameButtons, false);
 				NGUITools.SetActive(mapsSavePopup, true);
 			}
@@ -381,20 +381,20 @@ public class FieldEditor : MonoBehaviour
 		target = null;
 		NGUITools.SetActive(gameButtons, false);
 		NGUITools.SetActive(userMapsPopup, true);
-		ArrayList myList = new ArrayList ();
-		yield return StartCoroutine (CustomMapEditor.GetMapNames (value => myList = value));	
+		ArrayList mapNames = new ArrayList ();
+		yield return StartCoroutine (CustomMapEditor.GetMapNames (value => mapNames = value));	
 
 		mapNameList = new ArrayList ();
-		Debug.Log(myList.Count);
-		for (int i = 0; i < myList.Count; i++) {
-			GameObject temp = (GameObject)Instantiate(mapNamePrefab, Vector3.zero, mapNamePrefab.transform.rotation);
-			temp.transform.parent = userMapsPopup.transform;
-			temp.transform.localPosition = new Vector3(mapNamePrefab.transform.position.x, mapNamePrefab.transform.position.y - (i * 100), mapNamePrefab.transform.position.z);
-			temp.transform.localScale = new Vector3(1f, 1f, 1f);
+		Debug.Log(mapNames.Count);
+		for (int i = 0; i < mapNames.Count; i++) {
+			GameObject mapNameRow = (GameObject)Instantiate(mapNamePrefab, Vector3.zero, mapNamePrefab.transform.rotation);
+			mapNameRow.transform.parent = userMapsPopup.transform;
+			mapNameRow.transform.localPosition = new Vector3(mapNamePrefab.transform.position.x, mapNamePrefab.transform.position.y - (i * 100), mapNamePrefab.transform.position.z);
+			mapNameRow.transform.localScale = new Vector3(1f, 1f, 1f);
 
-			temp.gameObject.GetComponentInChildren<UILabel>().text = (string)myList[i];
-			temp.gameObject.GetComponentInChildren<CloseButtonManager>().MapName = (string)myList[i];
-			mapNameList.Add(temp);
+			mapNameRow.gameObject.GetComponentInChildren<UILabel>().text = (string)mapNames[i];
+			mapNameRow.gameObject.GetComponentInChildren<CloseButtonManager>().MapName = (string)mapNames[i];
+			mapNameList.Add(mapNameRow);
 		}
 
 	}

@@ -32,7 +32,7 @@ public class ObjectManager : MonoBehaviour {
         // The starting height is kept as it was when the object spawned.
         yPos = transform.position.y;
 
-        string a = (bool)(gameObject.collider) ? "true" : "false";
+        string hasCollider = gameObject.collider ? "true" : "false";
     }
 
     private void Update()
