@@ -731,23 +731,23 @@ public class PlayerUISetup : MonoBehaviour
             // Dictionary.Add throws on a duplicate key. Bot names must therefore be unique and
             // must not equal a player ID.
             dict.Add(
-               string.Concat(player.ID, string.Empty),
+               player.ID.ToString(),
                PlayerManager.GetPlayerPoints(player));
 
             playerDict.Add(
-               string.Concat(player.ID, string.Empty),
+               player.ID.ToString(),
                player);
         }
 
         foreach (NavMeshAgent bot in botPlayers)
         {
             dict.Add(
-               string.Concat(bot.gameObject.name, string.Empty),
+               bot.gameObject.name,
                BotManager.BotGetPlayerPoints(
                PhotonNetwork.room, bot.gameObject.name));
 
             botDict.Add(
-               string.Concat(bot.gameObject.name, string.Empty),
+               bot.gameObject.name,
                bot);
         }
 
