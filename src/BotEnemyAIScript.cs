@@ -238,13 +238,13 @@ public class BotEnemyAIScript : Photon.MonoBehaviour
             // speed 10–18, 20–28 gives 7–9, 10–14 gives 5–6, 5–7 gives 2–4, and from nearStop up
             // to 5 the speed is 0. Distances that fall between bands keep the last speed.
             if (targetDistance >= farRunLimit) {
-				navMeshAgent.speed = (float)Random.Range(10, 19);
+				navMeshAgent.speed = Random.Range(10, 19);
 			} else if (targetDistance > nearFocusLimit && targetDistance < farRunLimit) {
-				navMeshAgent.speed = (float)Random.Range(7, 10);
+				navMeshAgent.speed = Random.Range(7, 10);
 			} else if (targetDistance > nearFocusLimit / 2 && targetDistance <= farRunLimit / 2) {
-				navMeshAgent.speed = (float)Random.Range(5, 7);
+				navMeshAgent.speed = Random.Range(5, 7);
 			} else if (targetDistance > nearFocusLimit / 4 && targetDistance <= farRunLimit / 4) {
-				navMeshAgent.speed = (float)Random.Range(2, 5);
+				navMeshAgent.speed = Random.Range(2, 5);
 			} else if (targetDistance > nearStopLimit && targetDistance <= nearFocusLimit / 4) {
 				navMeshAgent.speed = 0f;
 			} else if (targetDistance < 2) {
